@@ -1,0 +1,93 @@
+using System.Collections;
+using IXTEVIO.Models;
+using UnityEngine;
+
+namespace IXTEVIO.Controllers
+{
+    public class ContinuousServerTimer : ModifiedMono
+    {
+        private static ContinuousServerTimer _instance;
+
+        public static ContinuousServerTimer Instance
+        {
+            get
+            {
+                if (!_instance)
+                {
+                    _instance = FindObjectOfType<ContinuousServerTimer>();
+                    if (!_instance)
+                    {
+                        var go = new GameObject("ServerTimer");
+                        _instance = go.AddComponent<ContinuousServerTimer>();
+                    }
+                }
+                return _instance;
+            }
+        }
+
+        public TimeRequestResult LastRequestResult { get; private set; }
+
+        void Awake()
+        {
+            DontDestroyOnLoad(gameObject);
+        }
+
+        public void GetCurrentServerTime(Callback<TimeRequestResult> callback, bool includeRequestTime)
+        {
+            AddRoutine(GetServerTime(callback, includeRequestTime));
+        }
+
+        IEnumerator GetServerTime(Callback<TimeRequestResult> callback, bool includeRequestTime = true)
+        {
+            var requestTime = RealTime.time;
+            var www = new WWW("http://timeserver.example:3000/");
+
+            while (!www.isDone)
+            {
+                yield return null;
+            }
+
+            if (callback != null)
+            {
+                TimeRequestResult result;
+                if (string.IsNullOrEmpty(www.error))
+                {
+                    var deltaTime = includeRequestTime ? RealTime.time - requestTime : 0;
+
+                    var seconds = double.Parse(www.text) / 1000d + deltaTime;
+                    result = new TimeRequestResult(seconds);
+                    LastRequestResult = result;
+                }
+                else
+                {
+                    result = new TimeRequestResult(www.error);
+                }
+
+                callback(result);
+            }
+            www.Dispose();
+        }
+
+
+        public struct TimeRequestResult
+        {
+            public TimeRequestResult(string error)
+                : this()
+            {
+                Error = error;
+                TotalSeconds = -1;
+            }
+
+            public TimeRequestResult(double seconds)
+                : this()
+            {
+                Error = null;
+                TotalSeconds = seconds;
+            }
+
+            public double TotalSeconds { get; set; }
+
+            public string Error { get; set; }
+        }
+    }
+}

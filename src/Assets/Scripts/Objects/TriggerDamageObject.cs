@@ -1,0 +1,9 @@
+using UnityEngine;
+using IXTEVIO.Models;
+
+namespace IXTEVIO.Views
+{
+    public class ElectricityStream : TriggerDamageObjects
+    {
+    }
+}

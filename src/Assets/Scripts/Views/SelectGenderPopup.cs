@@ -1,0 +1,57 @@
+using IXTEVIO.Models;
+using IXTEVIO.Enums;
+using IXTEVIO.Controllers;
+using UnityEngine;
+
+namespace IXTEVIO.Views
+{
+    public class SelectGenderPopup : DXPopup
+    {
+        public GameObject BackButton;
+
+        public SelectGenderPopup() : base()
+        {
+        }
+
+        public bool ShowedFromSetting { get; set; }
+
+        public void OnMaleButtonClicked()
+        {
+            UserProgress.CurrentSaved.Gender = 1;
+            ClosePopup();
+        }
+
+        public void OnFemaleButtonClicked()
+        {
+            UserProgress.CurrentSaved.Gender = 0;
+            ClosePopup();
+        }
+
+        void ClosePopup()
+        {
+            if(ShowedFromSetting)
+            {
+                Manager.MoveBackToPreviousPopup();
+            }
+            else
+            {
+                Manager.MoveBackToPreviousPopup();
+                Manager.ClearStack(true);
+                Manager.ShowPopup(3);
+            }
+        }
+
+        public override void Show(bool addToStack)
+        {
+            base.Show(false);
+            BackButton.SetActive(ShowedFromSetting);
+            ShowedFromSetting = false;
+        }
+
+        public override void OnBackKeyPressed()
+        {
+            if(BackButton.activeInHierarchy)
+                base.OnBackKeyPressed();
+        }
+    }
+}

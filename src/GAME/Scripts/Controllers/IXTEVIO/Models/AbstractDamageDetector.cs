@@ -1,0 +1,11 @@
+using UnityEngine;
+using IXTEVIO.Models;
+
+public class AbstractDamageDetector : ModifiedMono {
+
+	public Vector2 BoxSize;
+
+	public Vector2 Position { get { return (Vector2) selfTransform.position; } }
+
+	
+}

@@ -1,0 +1,108 @@
+using UnityEngine;
+using IXTEVIO.Views;
+
+namespace IXTEVIO.Managers
+{
+    public class ConnectivityManager : MonoBehaviour
+    {
+        #region Properties
+
+        private static ConnectivityManager _instance;
+
+        public static ConnectivityManager Instance
+        {
+            get
+            {
+                if (!_instance)
+                {
+                    _instance = FindObjectOfType<ConnectivityManager>();
+                }
+                return _instance;
+            }
+        }
+
+        public bool IsConnectedToInternet { get; private set; }
+
+        #endregion
+
+        #region Methods
+
+        private void Awake()
+        {
+            _instance = this;
+            IsConnectedToInternet = true;
+        }
+
+        void Start()
+        {
+        }
+
+        private void SetConnectionState(WifiIcon.IconStates state)
+        {
+            WifiIcon.SetState(state);
+
+            if (state == WifiIcon.IconStates.Disconnected)
+            {
+                if (!_popupManager)
+                {
+                    _popupManager = FindObjectOfType<DXPopupManager>();
+                }
+
+                _popupManager.ShowPopup(0);
+
+                // 隐藏按键输入
+                if (Application.loadedLevel > 2)
+                {
+                    DXGameInput.Instance.gameObject.SetActive(false);
+                }
+            }
+            else if(state == WifiIcon.IconStates.Connected)
+            {
+                if (Application.loadedLevel == 2)
+                {
+                    if (!_lfm)
+                    {
+                        _lfm = FindObjectOfType<LivesManager>();
+                    }
+
+                    if (_lfm && _lfm.IsError)
+                    {
+                        if (!_lfm.IsInitialized)
+                        {
+                            _lfm.Init();
+                        }
+                        else if(_lfm.IsChecking)
+                        {
+                            _lfm.UpdateCurrentLives();
+                        }
+
+                    }
+                }
+            }
+        }
+
+        public void RetryConnection()
+        {
+        }
+
+        //**********************//
+        // 由AndroidStudio的Plugin去调用
+        //**********************//
+        public void OnConnectivityChanged(string state)
+        {
+            IsConnectedToInternet = bool.Parse(state);
+            SetConnectionState(IsConnectedToInternet ? WifiIcon.IconStates.Connected : WifiIcon.IconStates.Disconnected);
+        }
+
+        #endregion
+
+        #region Members
+
+        public WifiIcon WifiIcon;
+
+        private DXPopupManager _popupManager;
+        private LivesManager _lfm;
+        #endregion
+    }
+
+}
