@@ -1,0 +1,139 @@
+// Stand-in for Google Play Games' saved games (GooglePlayGames.BasicApi.SavedGame): one file per saved game in the data folder.
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace GooglePlayGames.BasicApi.SavedGame
+{
+    public enum SavedGameRequestStatus
+    {
+        Success,
+        AuthenticationError,
+        BadInputError
+    }
+
+    // One file per name never conflicts: the strategy is accepted and has nothing to choose between.
+    public enum ConflictResolutionStrategy
+    {
+        UseLongestPlaytime,
+        UseOriginal
+    }
+
+    public interface ISavedGameMetadata
+    {
+        bool IsOpen { get; }
+        TimeSpan TotalTimePlayed { get; }
+    }
+
+    public struct SavedGameMetadataUpdate
+    {
+        public TimeSpan? UpdatedPlayedTime;
+
+        public class Builder
+        {
+            private SavedGameMetadataUpdate _update;
+
+            public Builder WithUpdatedPlayedTime(TimeSpan playedTime)
+            {
+                _update.UpdatedPlayedTime = playedTime;
+                return this;
+            }
+
+            public SavedGameMetadataUpdate Build()
+            {
+                return _update;
+            }
+        }
+    }
+
+    public interface ISavedGameClient
+    {
+        void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy,
+            Action<SavedGameRequestStatus, ISavedGameMetadata> callback);
+        void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> callback);
+        void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate update, byte[] data,
+            Action<SavedGameRequestStatus, ISavedGameMetadata> callback);
+        void Delete(ISavedGameMetadata metadata);
+    }
+
+    internal class SavedGameMetadata : ISavedGameMetadata
+    {
+        public string Filename;
+        public bool IsOpen { get; set; }
+        public TimeSpan TotalTimePlayed { get; set; }
+    }
+
+    // A file holds the played time (8 bytes of ticks) and then the game's bytes.
+    internal class SavedGameClient : ISavedGameClient
+    {
+        private static string PathOf(string filename)
+        {
+            return Path.Combine(Application.persistentDataPath, filename + ".sav");
+        }
+
+        private static byte[] Load(string filename, out TimeSpan played)
+        {
+            var path = PathOf(filename);
+            played = TimeSpan.Zero;
+            if (!File.Exists(path))
+                return new byte[0];
+            var all = File.ReadAllBytes(path);
+            played = TimeSpan.FromTicks(BitConverter.ToInt64(all, 0));
+            return all.AsSpan(8).ToArray();
+        }
+
+        public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy,
+            Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
+        {
+            if (!PlayGamesHost.SignedIn)
+            {
+                callback(SavedGameRequestStatus.AuthenticationError, null);
+                return;
+            }
+            TimeSpan played;
+            Load(filename, out played);
+            callback(SavedGameRequestStatus.Success, new SavedGameMetadata { Filename = filename, IsOpen = true, TotalTimePlayed = played });
+        }
+
+        public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> callback)
+        {
+            var meta = (SavedGameMetadata)metadata;
+            if (!PlayGamesHost.SignedIn || !meta.IsOpen)
+            {
+                callback(PlayGamesHost.SignedIn ? SavedGameRequestStatus.BadInputError : SavedGameRequestStatus.AuthenticationError, null);
+                return;
+            }
+            TimeSpan played;
+            callback(SavedGameRequestStatus.Success, Load(meta.Filename, out played));
+        }
+
+        // A committed metadata is closed: the game opens the file again for its next write.
+        public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate update, byte[] data,
+            Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
+        {
+            var meta = (SavedGameMetadata)metadata;
+            if (!PlayGamesHost.SignedIn || !meta.IsOpen)
+            {
+                callback(PlayGamesHost.SignedIn ? SavedGameRequestStatus.BadInputError : SavedGameRequestStatus.AuthenticationError, null);
+                return;
+            }
+            meta.TotalTimePlayed = update.UpdatedPlayedTime ?? meta.TotalTimePlayed;
+            var all = new byte[8 + data.Length];
+            BitConverter.TryWriteBytes(all, meta.TotalTimePlayed.Ticks);
+            data.CopyTo(all, 8);
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllBytes(PathOf(meta.Filename), all);
+            meta.IsOpen = false;
+            Engine.Record("save " + meta.Filename + " " + data.Length + " bytes");
+            callback(SavedGameRequestStatus.Success, meta);
+        }
+
+        public void Delete(ISavedGameMetadata metadata)
+        {
+            var meta = (SavedGameMetadata)metadata;
+            File.Delete(PathOf(meta.Filename));
+            meta.IsOpen = false;
+            Engine.Record("save " + meta.Filename + " deleted");
+        }
+    }
+}
