@@ -1,7 +1,6 @@
 using System;
 using IXTEVIO.Enums;
 using UnityEngine;
-using IXTEVIO.UI;
 using IXTEVIO.Controllers;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
@@ -546,7 +545,7 @@ namespace IXTEVIO.Models
 			
 		}
 
-		protected void PlayClip (AudioClip clip, bool interuptable, bool loop)
+		protected void PlayClip (AudioClip clip, bool interuptable = true, bool loop = false)
 		{
 			if (clip == null || !gameObject.activeInHierarchy)
 				return;

@@ -113,7 +113,7 @@ namespace IXTEVIO.Views
 			var user = UserProgress.CurrentSaved;
 			var isThisMale = user.Gender == UserGender.Male;
 			
-			var selfInfoUI = isThisMale ? FemaleUserInfoUIs[index] : MaleUserInfoUIs[index];
+			var selfInfoUI = isThisMale ? MaleUserInfoUIs[index] : FemaleUserInfoUIs[index];
 			selfInfoUI.gameObject.SetActive (true);
 			selfInfoUI.SetDisplay2 (user.DisplayName);
 		}

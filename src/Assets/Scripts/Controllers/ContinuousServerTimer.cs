@@ -25,6 +25,8 @@ namespace IXTEVIO.Controllers
             }
         }
 
+        public string TimeServerUrl = "http://timeserver.example:3000/";
+
         public TimeRequestResult LastRequestResult { get; private set; }
 
         void Awake()
@@ -32,20 +34,24 @@ namespace IXTEVIO.Controllers
             DontDestroyOnLoad(gameObject);
         }
 
-        public void GetCurrentServerTime(Callback<TimeRequestResult> callback, bool includeRequestTime)
+        public void GetCurrentServerTime(Callback<TimeRequestResult> callback, bool includeRequestTime = true, bool showLoader = false)
         {
-            AddRoutine(GetServerTime(callback, includeRequestTime));
+            AddRoutine(GetServerTime(callback, includeRequestTime, showLoader));
         }
 
-        IEnumerator GetServerTime(Callback<TimeRequestResult> callback, bool includeRequestTime = true)
+        IEnumerator GetServerTime(Callback<TimeRequestResult> callback, bool includeRequestTime = true, bool showLoader = false)
         {
+            if (showLoader)
+                LoadingIndicator.Show();
             var requestTime = RealTime.time;
-            var www = new WWW("http://timeserver.example:3000/");
+            var www = new WWW(TimeServerUrl);
 
             while (!www.isDone)
             {
                 yield return null;
             }
+            if (showLoader)
+                LoadingIndicator.Hide();
 
             if (callback != null)
             {

@@ -332,7 +332,7 @@ namespace IXTEVIO.Controllers
                 _currentState.HP = (short)HP;
             }
 
-            if (_currentState.Type != NetGameMessageType.None)
+            if (_currentState.Type != GameMessageType.DEFAULT)
             {
                 _currentState.Order = ++_currentMessageId;
                 EmitState(false, _currentState);

@@ -7,7 +7,7 @@ namespace IXTEVIO.Controllers
 	public class GameInputs : MonoBehaviour
 	{
 		private static GameInputs _instance;
-		public Thumbstick thumbstick;
+		public DXThumbstick thumbstick;
 		public List<ButtonHandler> Handlers;
 
 		public static GameInputs Instance

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Facebook.Unity;
-using Facebook.MiniJSON;
 using System.Collections.Generic;
 
 namespace IXTEVIO.Views

@@ -1,4 +1,3 @@
-using IXTEVIO.Utils;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using IXTEVIO.Models;
-using IXTEVIO.Utils;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 namespace IXTEVIO.Models

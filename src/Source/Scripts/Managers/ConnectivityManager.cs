@@ -56,7 +56,7 @@ namespace IXTEVIO.Managers
                     DXGameInput.Instance.gameObject.SetActive(false);
                 }
             }
-            else if(state == WifiIcon.IconStates.Connected)
+            else if(state == WifiIcon.IconStates.Hiding)
             {
                 if (Application.loadedLevel == 2)
                 {
@@ -83,6 +83,17 @@ namespace IXTEVIO.Managers
 
         public void RetryConnection()
         {
+            WifiIcon.SetState(WifiIcon.IconStates.Retrying);
+            StartCoroutine(CheckConnection());
+        }
+
+        // Whether the game server answers tells whether the internet is back
+        private System.Collections.IEnumerator CheckConnection()
+        {
+            WWW www = new WWW(DXGameManager.Instance.VersionUrl);
+            yield return www;
+            OnConnectivityChanged(string.IsNullOrEmpty(www.error).ToString());
+            www.Dispose();
         }
 
         //**********************//
@@ -91,7 +102,7 @@ namespace IXTEVIO.Managers
         public void OnConnectivityChanged(string state)
         {
             IsConnectedToInternet = bool.Parse(state);
-            SetConnectionState(IsConnectedToInternet ? WifiIcon.IconStates.Connected : WifiIcon.IconStates.Disconnected);
+            SetConnectionState(IsConnectedToInternet ? WifiIcon.IconStates.Hiding : WifiIcon.IconStates.Disconnected);
         }
 
         #endregion

@@ -174,7 +174,7 @@ namespace IXTEVIO.Managers {
         private IEnumerator GetRevisionNumber(float delayTimeOut = 20f)
         {
             float requestTime = RealTime.time;
-            WWW www = new WWW("http://game-server.example:3000/ver");
+            WWW www = new WWW(VersionUrl);
 
             bool failed = false; 
             while (!www.isDone)
@@ -268,6 +268,7 @@ namespace IXTEVIO.Managers {
         public int GameRevisionNumber = 1;
 
         public string GplayAppLink = "market://details?id=com.FenmeVia.WrathOfFighters";
+        public string VersionUrl = "http://game-server.example:3000/ver";
 
         #endregion
         //**********************//

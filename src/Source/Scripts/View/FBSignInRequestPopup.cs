@@ -1,6 +1,7 @@
 using Facebook.Unity;
 using System.Linq;
 using UnityEngine;
+using IXTEVIO.Models;
 
 namespace IXTEVIO.Views
 {

@@ -3,7 +3,6 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using System.Collections.Generic;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi.SavedGame;
-using IXTEVIO.Ultilities;
 using IXTEVIO.Managers;
 using IXTEVIO.Enums;
 

@@ -67,7 +67,7 @@ public abstract class DictionaryBaseObject
         return _mainData != null && _mainData.ContainsKey(key);
     }
 
-    internal string GetString(string key, string fallback)
+    internal string GetString(string key, string fallback = null)
     {
         object obj = this[key];
         if (obj != null)
@@ -117,7 +117,7 @@ public abstract class DictionaryBaseObject
         return fallback;
     }
 
-    internal byte GetByte(string key, byte fallback)
+    internal byte GetByte(string key, byte fallback = 0)
     {
         object obj = this[key];
         if (obj != null)
@@ -127,7 +127,7 @@ public abstract class DictionaryBaseObject
         return fallback;
     }
 
-    internal sbyte GetSByte(string key, sbyte fallback)
+    internal sbyte GetSByte(string key, sbyte fallback = 0)
     {
         object obj = this[key];
         if (obj != null)
@@ -137,7 +137,7 @@ public abstract class DictionaryBaseObject
         return fallback;
     }
 
-    internal short GetShort(string key, short fallback)
+    internal short GetShort(string key, short fallback = 0)
     {
         object obj = this[key];
         if (obj != null)

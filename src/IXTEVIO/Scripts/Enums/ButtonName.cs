@@ -1,0 +1,8 @@
+namespace IXTEVIO.Enums
+{
+    public enum ButtonName
+    {
+        Action,
+        Jump
+    }
+}

@@ -1,0 +1,10 @@
+namespace IXTEVIO.Enums
+{
+    public enum WeaponTypes
+    {
+        MeleeWeapons,
+        ShortWeapons,
+        ThrowableWeapons,
+        HeavyObjects
+    }
+}
