@@ -119,7 +119,7 @@ namespace IXTEVIO.Views
 					}
 					
 					//shut down other Focusable object
-					if (_activeFocus) _activeFocus.SetFocus(false);
+					if (_activeFocus && _activeFocus != this) _activeFocus.SetFocus(false);
 					_activeFocus = this;
 				}
 				else
