@@ -174,7 +174,7 @@ namespace Example
             go.AddComponent<Rigidbody2D>().gravityScale = 4;
             var body = go.AddComponent<BoxCollider2D>();
             body.size = new Vector2(1, 2);
-            var feet = go.AddComponent<BoxCollider2D>();
+            var feet = Make.Add<BoxCollider2D>("Feet", t);
             feet.size = new Vector2(0.8f, 0.4f);
             feet.offset = new Vector2(0, -0.8f);
             go.AddComponent<Animator>();

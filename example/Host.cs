@@ -154,6 +154,7 @@ namespace Example
             if (type.IsEnum) return Enum.Parse(type, s, true);
             if (type == typeof(GameObject)) return Find(s);
             if (typeof(Component).IsAssignableFrom(type)) return Find(s).GetComponent(type);
+            if (type == typeof(Collision2D)) return new Collision2D(Find(s).GetComponent<Collider2D>());
             return System.Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
         }
 

@@ -318,7 +318,7 @@ namespace IXTEVIO.Models
             _equipedDetails = new List<StoreListingItem>();
             for (int i = 0; i< equipedItems.Count; i++)
             {
-                var itemId = equipedItems[i].ToString();
+                var itemId = equipedItems[i].ToString().Split('-')[0];
                 if (itemId == "none")
                     continue;
                 var itemDetail = parser.GetDetailOf(itemId, (ItemTypes)i, Gender == 1);
