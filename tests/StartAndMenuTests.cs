@@ -68,9 +68,12 @@ namespace WrathOfFighters.Tests
             Menu();
             Run("click SettingsButton", "click SwitchHeroButton");
             Assert.True(GameObject.Find("BackButton"));
-            string shown = Run("press Escape", "show");
+            Run("click FemaleButton");
+            string shown = Show();
             Assert.Contains("popup SettingsPopup", shown);
             Assert.DoesNotContain("popup GenderPopup", shown);
+            Run("press Escape", "click HeroButton");
+            Assert.True(GameObject.Find("FemaleHero"));
         }
 
         [Fact]

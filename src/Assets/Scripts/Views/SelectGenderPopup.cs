@@ -29,7 +29,7 @@ namespace IXTEVIO.Views
 
         void ClosePopup()
         {
-            if(ShowedFromSetting)
+            if(BackButton.activeSelf)
             {
                 Manager.MoveBackToPreviousPopup();
             }
