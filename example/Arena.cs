@@ -483,9 +483,8 @@ namespace Example
 
         static UILabel Label(string name, Transform parent, string text, Vector2 at)
         {
-            var l = Make.Add<UILabel>(name, parent);
+            var l = Home.Label(name, parent, text);
             l.transform.localPosition = at;
-            l.text = text;
             return l;
         }
 

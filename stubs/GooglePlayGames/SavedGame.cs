@@ -82,6 +82,15 @@ namespace GooglePlayGames.BasicApi.SavedGame
             return all.AsSpan(8).ToArray();
         }
 
+        // Signed out, or the metadata was closed by a commit: the request fails with that status.
+        private static bool Refused(SavedGameMetadata meta, Action<SavedGameRequestStatus> fail)
+        {
+            if (PlayGamesHost.SignedIn && meta.IsOpen)
+                return false;
+            fail(PlayGamesHost.SignedIn ? SavedGameRequestStatus.BadInputError : SavedGameRequestStatus.AuthenticationError);
+            return true;
+        }
+
         public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy,
             Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
@@ -98,11 +107,8 @@ namespace GooglePlayGames.BasicApi.SavedGame
         public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> callback)
         {
             var meta = (SavedGameMetadata)metadata;
-            if (!PlayGamesHost.SignedIn || !meta.IsOpen)
-            {
-                callback(PlayGamesHost.SignedIn ? SavedGameRequestStatus.BadInputError : SavedGameRequestStatus.AuthenticationError, null);
+            if (Refused(meta, status => callback(status, null)))
                 return;
-            }
             TimeSpan played;
             callback(SavedGameRequestStatus.Success, Load(meta.Filename, out played));
         }
@@ -112,11 +118,8 @@ namespace GooglePlayGames.BasicApi.SavedGame
             Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
             var meta = (SavedGameMetadata)metadata;
-            if (!PlayGamesHost.SignedIn || !meta.IsOpen)
-            {
-                callback(PlayGamesHost.SignedIn ? SavedGameRequestStatus.BadInputError : SavedGameRequestStatus.AuthenticationError, null);
+            if (Refused(meta, status => callback(status, null)))
                 return;
-            }
             meta.TotalTimePlayed = update.UpdatedPlayedTime ?? meta.TotalTimePlayed;
             var all = new byte[8 + data.Length];
             BitConverter.TryWriteBytes(all, meta.TotalTimePlayed.Ticks);

@@ -288,10 +288,13 @@ namespace UnityEngine
             if (go is not null) go.transform.root._go._keep = true;
         }
 
-        internal static Component NewComponent(Type type)
+        internal static Component NewComponent(Type type) => (Component)New(type);
+
+        // A fresh instance: its constructor and field initializers run when it has a parameterless constructor.
+        static object New(Type type)
         {
-            try { return (Component)Activator.CreateInstance(type, true); }
-            catch (MissingMethodException) { return (Component)RuntimeHelpers.GetUninitializedObject(type); }
+            try { return Activator.CreateInstance(type, true); }
+            catch (MissingMethodException) { return RuntimeHelpers.GetUninitializedObject(type); }
         }
 
         // Sends Awake / OnEnable / OnDisable as the object's (or one component's) state now requires.
@@ -655,9 +658,7 @@ namespace UnityEngine
                 return copy;
             }
             if (v is Delegate || !(CustomSerializable(type) || (type.Assembly == EngineAssembly && !type.IsAbstract))) return v;
-            object n;
-            try { n = Activator.CreateInstance(type, true); }
-            catch (MissingMethodException) { n = RuntimeHelpers.GetUninitializedObject(type); }
+            var n = New(type);
             CopyFields(v, n, type, map, depth + 1);
             return n;
         }

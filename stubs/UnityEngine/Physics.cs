@@ -10,26 +10,9 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
 
-        private static readonly HashSet<(Collider2D, Collider2D)> _ignored = new HashSet<(Collider2D, Collider2D)>();
-
+        // No contacts are solved here (the host sends them) and a query has no collider of its own, so a pair has nothing to leave out.
         public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true)
         {
-            if (ignore)
-            {
-                _ignored.Add((collider1, collider2));
-                _ignored.Add((collider2, collider1));
-            }
-            else
-            {
-                _ignored.Remove((collider1, collider2));
-                _ignored.Remove((collider2, collider1));
-            }
-        }
-
-        // The host asks it before it sends a contact.
-        public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2)
-        {
-            return _ignored.Contains((collider1, collider2));
         }
 
         // A zero direction tests the origin point.

@@ -299,8 +299,8 @@ namespace UnityEngine
     public static class Input
     {
         internal static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
-        internal static readonly HashSet<string> _pressed = new HashSet<string>(), _nextPressed = new HashSet<string>();
-        internal static readonly List<Touch> _touches = new List<Touch>(), _nextTouches = new List<Touch>();
+        internal static readonly HashSet<string> _pressed = new HashSet<string>();
+        internal static readonly List<Touch> _touches = new List<Touch>();
 
         public static int touchCount => _touches.Count;
         public static Touch GetTouch(int index) => _touches[index];

@@ -32,12 +32,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random _random = new System.Random(0);
-
-        public static void InitState(int seed)
-        {
-            _random = new System.Random(seed);
-        }
+        private static readonly System.Random _random = new System.Random(0);
 
         // The maximum is exclusive.
         public static int Range(int min, int max)
