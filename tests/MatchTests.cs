@@ -63,6 +63,13 @@ namespace WrathOfFighters.Tests
             Assert.Contains("facing=1", sent);
             Assert.Contains("rpc=Jump()", sent);
             Assert.Contains("combo=1", sent);
+            Assert.True(Fighter("Ann").transform.position.y > 2);
+
+            // it comes down on the ground, and jumps again
+            Run("wait 2");
+            Assert.Equal(1, Fighter("Ann").transform.position.y, 3);
+            Assert.True(Fighter("Ann").IsGrounded);
+            Assert.Contains("rpc=Jump()", Run("sent", "press Jump", "wait 0.1", "sent"));
 
             Run("peer say p1 2,49,1,1,1", "wait 0.2");
             var bob = Fighter("Bob");
@@ -212,8 +219,11 @@ namespace WrathOfFighters.Tests
             Assert.True(body.velocity.y > 0);
             Run("wait 3");
             Place("Ann", -10);
-            Run("wait 0.5", "call Stair OnTriggerEnter2D Ann");
-            Assert.Equal(-5, body.velocity.y);
+            Run("wait 0.5");
+            // just above the ground, so that the pull is not stopped by landing in the same frame
+            me.transform.position = new Vector3(-10, 1.15f, 0);
+            Run("call Stair OnTriggerEnter2D Ann");
+            Assert.InRange(body.velocity.y, -5.7f, -5.6f);
         }
 
         [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for Unity's 2D physics (UnityEngine): box colliders, rigidbodies moved by their velocity, and the queries (no solver).
+// Stand-in for Unity's 2D physics (UnityEngine): box colliders, rigidbodies that fall and land on static colliders, and the queries (no solver).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,6 +9,8 @@ namespace UnityEngine
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
+
+        public static Vector2 gravity = new Vector2(0f, -9.81f);
 
         // No contacts are solved here (the host sends them) and a query has no collider of its own, so a pair has nothing to leave out.
         public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true)
@@ -187,18 +189,51 @@ namespace UnityEngine
             velocity = Vector2.zero;
         }
 
-        // Each live body moves by its velocity over the step (no gravity, no contacts).
+        // Each live body gains gravity and moves by its velocity over the step; moving down, it stops on the
+        // top of a static collider (no body, not a trigger). No bounce, friction, side or body-to-body contacts.
         internal static void Simulate(float dt)
         {
+            Collider2D[] statics = Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled && !c.isTrigger && c.attachedRigidbody == null).ToArray();
             foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
             {
                 RigidbodyConstraints2D frozen = body.constraints;
                 if ((frozen & RigidbodyConstraints2D.FreezePosition) == RigidbodyConstraints2D.FreezePosition) continue;
+                body.velocity = body.velocity + Physics2D.gravity * (body.gravityScale * dt);
                 Vector3 p = body.transform.position;
                 if ((frozen & RigidbodyConstraints2D.FreezePositionX) == 0) p.x += body.velocity.x * dt;
-                if ((frozen & RigidbodyConstraints2D.FreezePositionY) == 0) p.y += body.velocity.y * dt;
+                body.transform.position = p;
+                if ((frozen & RigidbodyConstraints2D.FreezePositionY) != 0) continue;
+                float dy = body.velocity.y * dt;
+                if (dy < 0 && body.Land(statics, ref dy))
+                {
+                    body.velocity.y = 0;
+                }
+                p.y += dy;
                 body.transform.position = p;
             }
+        }
+
+        // Shortens a fall of dy to the highest static top that one of the body's solid colliders reaches.
+        private bool Land(Collider2D[] statics, ref float dy)
+        {
+            bool landed = false;
+            foreach (Collider2D own in GetComponentsInChildren<Collider2D>())
+            {
+                if (!own.enabled || own.isTrigger || own.attachedRigidbody != this) continue;
+                Bounds b = own.bounds;
+                foreach (Collider2D s in statics)
+                {
+                    Bounds top = s.bounds;
+                    if (top.max.x <= b.min.x || top.min.x >= b.max.x) continue;
+                    float fall = top.max.y - b.min.y;
+                    if (fall <= 0.001f && fall >= dy)
+                    {
+                        dy = Mathf.Min(0f, fall);
+                        landed = true;
+                    }
+                }
+            }
+            return landed;
         }
     }
 
