@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using IXTEVIO.Controllers;
 using IXTEVIO.Enums;
+using IXTEVIO.Managers;
 using IXTEVIO.Models;
 using IXTEVIO.Views;
 using Thinksquirrel.CShake;
@@ -150,6 +151,9 @@ namespace Example
             ads.AdColonyZoneIds = new[] { "vz-interstitial", "vz-reward" };
 
             mm.GameOverUI = GameOver(hud, hudCamera, mm);
+
+            Home.Connectivity(hud);
+            Make.Add<DXPopupManager>("PopupManager", hud).PopupList = new[] { Home.NoInternet(hud) };
 
             // kept across scenes once there (it calls DontDestroyOnLoad)
             if (!Object.FindObjectOfType<FPSCounter>())

@@ -1,4 +1,4 @@
-// Levels 0 and 1: the initializer with the objects kept for the whole run, and the splash screen.
+// Levels 0 and 1: the splash screen with the objects kept for the whole run, and the initializer.
 using System;
 using System.Collections.Generic;
 using IXTEVIO.Controllers;
@@ -28,7 +28,9 @@ namespace Example
 
         public static void Level0()
         {
-            Make.Add<InitializerScene>("Initializer");
+            var root = Make.Go("UI Root");
+            Make.Add<SplashScreen>("SplashScreen", root.transform);
+            Make.Add<DXPopupManager>("PopupManager", root.transform).PopupList = new[] { Home.NoInternet(root.transform), Home.NewVersion(root.transform) };
 
             Make.Add<DXGameManager>("DXGameManager").VersionUrl = Host.Server.BaseUrl + "ver";
             Make.Add<ContinuousServerTimer>("ServerTimer").TimeServerUrl = Host.Server.BaseUrl;
@@ -125,14 +127,7 @@ namespace Example
 
         public static void Level1()
         {
-            var root = Make.Go("UI Root");
-            Make.Add<SplashScreen>("SplashScreen", root.transform);
-            var manager = Make.Add<DXPopupManager>("PopupManager", root.transform);
-            var noInternet = Home.Popup<NoInternetPopup>("NoInternetPopup", root.transform);
-            Home.Button("RetryButton", noInternet, "OnRetryButtonClicked");
-            var newVersion = Home.Popup<NewVersionPopup>("NewVersionPopup", root.transform);
-            Home.Button("UpdateButton", newVersion, "OnExitButtonClicked");
-            manager.PopupList = new DXPopup[] { noInternet, newVersion };
+            Make.Add<InitializerScene>("Initializer");
         }
 
         #endregion

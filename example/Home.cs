@@ -30,11 +30,7 @@ namespace Example
             menu.thumbnailLoader.TextureNames = new string[0]; // no thumbnail art in Resources: items show none
 
             var lives = Make.Add<LivesManager>("LivesManager", r);
-            var connectivity = Make.Add<ConnectivityManager>("ConnectivityManager", r);
-            connectivity.WifiIcon = Make.Add<WifiIcon>("WifiIcon", r);
-            connectivity.WifiIcon.wifiButton = Wire(connectivity.WifiIcon.gameObject.AddComponent<UIButton>(), connectivity.WifiIcon, "OnWifiButtonClicked");
-            Label("WifiLabel", connectivity.WifiIcon.transform, "No connection");
-            connectivity.WifiIcon.gameObject.SetActive(false);
+            Connectivity(r);
 
             var loading = Make.Add<LoadingIndicator>("LoadingIndicator", r);
             Label("LoadingLabel", loading.transform, "Loading...");
@@ -66,14 +62,25 @@ namespace Example
 
         #region Popups
 
-        static DXPopup NoInternet(Transform r)
+        // The connectivity manager with its wifi icon, hidden while connected.
+        public static ConnectivityManager Connectivity(Transform r)
+        {
+            var connectivity = Make.Add<ConnectivityManager>("ConnectivityManager", r);
+            connectivity.WifiIcon = Make.Add<WifiIcon>("WifiIcon", r);
+            connectivity.WifiIcon.wifiButton = Wire(connectivity.WifiIcon.gameObject.AddComponent<UIButton>(), connectivity.WifiIcon, "OnWifiButtonClicked");
+            Label("WifiLabel", connectivity.WifiIcon.transform, "No connection");
+            connectivity.WifiIcon.gameObject.SetActive(false);
+            return connectivity;
+        }
+
+        public static DXPopup NoInternet(Transform r)
         {
             var p = Popup<NoInternetPopup>("NoInternetPopup", r);
             Button("RetryButton", p, "OnRetryButtonClicked");
             return p;
         }
 
-        static DXPopup NewVersion(Transform r)
+        public static DXPopup NewVersion(Transform r)
         {
             var p = Popup<NewVersionPopup>("NewVersionPopup", r);
             Button("UpdateButton", p, "OnExitButtonClicked");

@@ -85,7 +85,7 @@ namespace WrathOfFighters.Tests
         }
 
         [Fact]
-        public void LostConnectionShowsTheIconAndPopupAndRetryHidesThem()
+        public void LostConnectionShowsTheIconAndPopupAndRetryHidesThemOrLeavesTheMatch()
         {
             Menu();
             string shown = Run("call ConnectivityManager OnConnectivityChanged False", "show");
@@ -95,6 +95,16 @@ namespace WrathOfFighters.Tests
             Assert.DoesNotContain("popup NoInternetPopup", shown);
             Assert.Contains("popup MainMenu", shown);
             Assert.False(GameObject.Find("WifiIcon"));
+
+            // in a match the touch pad hides, and retrying leaves the room for the main menu
+            Match();
+            shown = Run("call ConnectivityManager OnConnectivityChanged False", "show");
+            Assert.Contains("popup NoInternetPopup", shown);
+            Assert.True(GameObject.Find("WifiIcon"));
+            Assert.False(GameObject.Find("GameInput"));
+            Run("click RetryButton", "wait 2");
+            Assert.Equal(2, Application.loadedLevel);
+            Assert.Contains("popup MainMenu", Show());
         }
 
         [Fact]

@@ -17,17 +17,18 @@ namespace WrathOfFighters.Tests
         public void NewerVersionShowsThePopupWhoseButtonOpensTheStore()
         {
             Run("server version 2", "wait 1");
-            Assert.Equal(1, Application.loadedLevel);
+            Assert.Equal(0, Application.loadedLevel);
             Assert.Contains("popup NewVersionPopup", Show());
             Assert.Contains("url market://details?id=com.FenmeVia.WrathOfFighters", Run("click UpdateButton", "show"));
         }
 
         [Fact]
-        public void ServerDownShowsNoInternet()
+        public void ServerDownShowsNoInternetWhoseRetryQuits()
         {
             Run("server stop", "wait 1");
-            Assert.Equal(1, Application.loadedLevel);
+            Assert.Equal(0, Application.loadedLevel);
             Assert.Contains("popup NoInternetPopup", Show());
+            Assert.Contains("quit", Run("click RetryButton", "show"));
         }
 
         [Fact]
