@@ -90,7 +90,7 @@ namespace Example
                 case "resume": Engine.Pause(false); return "";
                 case "gui": Engine.ClickGui(Tail(line, 1)); return "";
                 case "signin": PlayGamesHost.PlayerName = Tail(line, 1); return "";
-                case "signout": PlayGamesHost.PlayerName = null; return "";
+                case "signout": PlayGamesPlatform.Instance.SignOut(); return "";
                 case "ad": AdsHost.MakeRewardAvailable((int)Number(a[2])); return "";
                 case "fb":
                     if (a[1] == "user") FBHost.SetUser(a[2], string.Join(" ", a.GetRange(3, a.Count - 3)));

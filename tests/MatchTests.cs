@@ -43,10 +43,11 @@ namespace WrathOfFighters.Tests
         }
 
         [Fact]
-        public void BackInTheLobbyLeavesTheRoom()
+        public void TheLobbyAsksForTheModesOpponentsAndBackLeavesTheRoom()
         {
             Menu();
-            string shown = Run("click PlayButton", "click 1v1Button", "wait 2", "press Escape", "show");
+            Assert.Contains("quick game 2-3 opponents, variant 3", Run("click PlayButton", "click 1v3Button", "wait 1", "show"));
+            string shown = Run("wait 1", "press Escape", "show");
             Assert.Contains("popup GameModePopup", shown);
             Assert.DoesNotContain("popup LobbyPopup", shown);
         }

@@ -64,6 +64,19 @@ namespace WrathOfFighters.Tests
         }
 
         [Fact]
+        public void EachPlayerGetsOnlyTheirOwnCloudSave()
+        {
+            CloudSave("{\"mo\":350}");
+            Menu();
+            Run("click SettingsButton", "click LogOutButton", "wait 1");
+            Menu("Bob");
+            Assert.Contains("MoneyLabel: 500", Show());
+            Run("click SettingsButton", "click LogOutButton", "wait 1");
+            Menu();
+            Assert.Contains("MoneyLabel: 350", Show());
+        }
+
+        [Fact]
         public void GenderFromTheSettingsHasABackButtonAndReturnsThere()
         {
             Menu();

@@ -50,6 +50,7 @@ namespace GooglePlayGames.BasicApi.Multiplayer
             }
             _listener = listener;
             _connected = false;
+            UnityEngine.Engine.Record("quick game " + minOpponents + "-" + maxOpponents + " opponents, variant " + variant);
         }
 
         public void SendMessageToAll(bool reliable, byte[] data)

@@ -1,4 +1,4 @@
-// Stand-in for Google Play Games' saved games (GooglePlayGames.BasicApi.SavedGame): one file per saved game in the data folder.
+// Stand-in for Google Play Games' saved games (GooglePlayGames.BasicApi.SavedGame): one file per saved game and player in the data folder.
 using System;
 using System.IO;
 using UnityEngine;
@@ -63,12 +63,12 @@ namespace GooglePlayGames.BasicApi.SavedGame
         public TimeSpan TotalTimePlayed { get; set; }
     }
 
-    // A file holds the played time (8 bytes of ticks) and then the game's bytes.
+    // A file holds the played time (8 bytes of ticks) and then the game's bytes; each player's files are in a folder of their own.
     internal class SavedGameClient : ISavedGameClient
     {
         private static string PathOf(string filename)
         {
-            return Path.Combine(Application.persistentDataPath, filename + ".sav");
+            return Path.Combine(Application.persistentDataPath, "saves", PlayGamesHost.PlayerName, filename + ".sav");
         }
 
         private static byte[] Load(string filename, out TimeSpan played)
@@ -124,7 +124,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
             var all = new byte[8 + data.Length];
             BitConverter.TryWriteBytes(all, meta.TotalTimePlayed.Ticks);
             data.CopyTo(all, 8);
-            Directory.CreateDirectory(Application.persistentDataPath);
+            Directory.CreateDirectory(Path.GetDirectoryName(PathOf(meta.Filename)));
             File.WriteAllBytes(PathOf(meta.Filename), all);
             meta.IsOpen = false;
             Engine.Record("save " + meta.Filename + " " + data.Length + " bytes");
