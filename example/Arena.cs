@@ -452,11 +452,14 @@ namespace Example
             var scroll = Make.Add<UIScrollView>("ChatScrollView", panel.transform);
             var chat = scroll.gameObject.AddComponent<ChatButtonScrollView>();
             chat.Grid = Make.Add<UIGrid>("Grid", scroll.transform);
+            chat.Grid.arrangement = UIGrid.Arrangement.Vertical;
+            chat.Grid.cellHeight = 60;
             chat.CenterOnChild = chat.Grid.gameObject.AddComponent<UICenterOnChild>();
             chat.Messages = FastChat;
             chat.OnItemClicked = new EventDelegate(screen, "OnMessageButtonClicked");
             var item = Button("ChatItem", null, "", null, null, Vector2.zero);
-            item.gameObject.AddComponent<UIKeyNavigation>();
+            // the first message takes the pad's focus when the list opens
+            item.gameObject.AddComponent<UIKeyNavigation>().startsSelected = true;
             chat.ButtonPrefab = Focusable(item.gameObject);
             Engine.Prefab(item.gameObject);
             screen.ChatbuttonScrollView = chat;

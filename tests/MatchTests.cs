@@ -1,6 +1,7 @@
 using System.Globalization;
 using IXTEVIO.Controllers;
 using IXTEVIO.Models;
+using IXTEVIO.Views;
 using UnityEngine;
 using Xunit;
 
@@ -172,8 +173,12 @@ namespace WrathOfFighters.Tests
             Assert.Equal("530", Saved("mo"));
 
             Assert.Contains("Message: Good game!", Run("peer say p1 -20,0", "show"));
-            Run("sent", "click ChatButton", "wait 0.1", "click 1");
-            Assert.Contains("msg -19 DEFAULT", Run("sent"));
+            // the first message has the focus; down moves it to the second, centres the list on it, and Return sends it
+            Run("sent", "click ChatButton", "wait 0.1", "press DownArrow", "wait 0.1");
+            Assert.True(Find<FocusableUI>("1").focusSprite.enabled);
+            Assert.False(Find<FocusableUI>("0").focusSprite.enabled);
+            Assert.Equal(GameObject.Find("ChatPanel").transform.position.y + 60, GameObject.Find("0").transform.position.y, 1);
+            Assert.Contains("msg -19 DEFAULT", Run("press Return", "sent"));
             Assert.Contains("Message: Well played!", Show());
         }
 

@@ -81,16 +81,27 @@ namespace WrathOfFighters.Tests
         }
 
         [Fact]
-        public void FocusFollowsTheChosenItemAndCentresTheScrollView()
+        public void FocusMovesByPadOrFollowsTheChosenItemAndCentresTheScrollView()
         {
             Menu();
             Run("click HeroButton", "click HatIcon");
             var grid = Find<UICenterOnChild>("Grid");
-            Assert.Equal("none", grid.centeredObject.GetComponent<IXTEVIO.Views.StoreItemUI>().Details.ID);
-            Run("click " + Item("Kq3mT8vZ"));
+            var first = grid.centeredObject;
+            Assert.Equal("none", first.GetComponent<IXTEVIO.Views.StoreItemUI>().Details.ID);
+
+            // the pad: right moves the focus to the next item and centres the view on it, Return chooses it
+            Run("press RightArrow", "wait 0.1");
             Assert.Equal("Kq3mT8vZ", grid.centeredObject.GetComponent<IXTEVIO.Views.StoreItemUI>().Details.ID);
             Assert.Same(grid.centeredObject, UICamera.selectedObject);
             Assert.True(grid.centeredObject.GetComponent<IXTEVIO.Views.FocusableUI>().focusSprite.enabled);
+            Assert.False(first.GetComponent<IXTEVIO.Views.FocusableUI>().focusSprite.enabled);
+            Assert.Equal(GameObject.Find("DisplayingGroup").transform.position.x, grid.centeredObject.transform.position.x, 1);
+            Assert.Contains("TotalCostLabel: -150", Run("press Return", "show"));
+            Assert.Equal("Kq3mT8vZ", Part("MaleHero", "Hat").sprite.name);
+
+            Run("click " + Item("none"));
+            Assert.Same(first, grid.centeredObject);
+            Assert.Same(first, UICamera.selectedObject);
         }
     }
 }

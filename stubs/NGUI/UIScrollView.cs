@@ -1,4 +1,4 @@
-// Stand-in for NGUI's scrolling (UIScrollView, UICenterOnChild, UIDragScrollView, UIGrid): content moves, no drawing.
+// Stand-in for NGUI's scrolling (UIScrollView, UICenterOnChild, UIDragScrollView, UIGrid laying out its cells): content moves, no drawing.
 using UnityEngine;
 
 public class UIScrollView : MonoBehaviour
@@ -43,8 +43,21 @@ public class UIDragScrollView : MonoBehaviour
 
 public class UIGrid : MonoBehaviour
 {
+    public enum Arrangement
+    {
+        Horizontal,
+        Vertical
+    }
+
+    public Arrangement arrangement = Arrangement.Horizontal;
+    public float cellWidth = 200f;
+    public float cellHeight = 200f;
+
+    // The child takes the next cell: to the right in a row, or downwards in a column.
     public void AddChild(Transform trans)
     {
         trans.parent = transform;
+        int index = transform.childCount - 1;
+        trans.localPosition = arrangement == Arrangement.Horizontal ? new Vector3(index * cellWidth, 0f, 0f) : new Vector3(0f, -index * cellHeight, 0f);
     }
 }
