@@ -124,8 +124,9 @@ namespace GooglePlayGames.BasicApi.SavedGame
             var all = new byte[8 + data.Length];
             BitConverter.TryWriteBytes(all, meta.TotalTimePlayed.Ticks);
             data.CopyTo(all, 8);
-            Directory.CreateDirectory(Path.GetDirectoryName(PathOf(meta.Filename)));
-            File.WriteAllBytes(PathOf(meta.Filename), all);
+            var path = PathOf(meta.Filename);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, all);
             meta.IsOpen = false;
             Engine.Record("save " + meta.Filename + " " + data.Length + " bytes");
             callback(SavedGameRequestStatus.Success, meta);
