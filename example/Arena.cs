@@ -96,6 +96,7 @@ namespace Example
             // the stream sparks once a second
             var invoker = stream.gameObject.AddComponent<MethodInvoker>();
             invoker.Target = Fx("Sparks", stream.transform, false);
+            invoker.Target.gameObject.SetActive(true);
             invoker.Methods = new[] { "Show" };
 
             var flatter = Make.Go("FlatterMachine").AddComponent<FlatterMachine>();
@@ -273,10 +274,10 @@ namespace Example
             return d;
         }
 
-        // An effect: a particle system the fighter shows and stops; active so that its Start finds the particles.
+        // An effect: a particle system the fighter shows and stops, inactive until shown.
         static FXItem Fx(string name, Transform parent, bool turnsWithParent)
         {
-            var go = Particles(name, parent, true);
+            var go = Particles(name, parent, false);
             if (turnsWithParent)
             {
                 go.AddComponent<AutoRotateParticle>();

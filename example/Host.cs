@@ -111,7 +111,7 @@ namespace Example
         {
             switch (a[1])
             {
-                case "version": Server.Version = int.Parse(a[2]); break;
+                case "version": Server.Version = string.Join(" ", a.GetRange(2, a.Count - 2)); break;
                 case "clock": Server.ClockOffsetSeconds += Number(a[2]); break;
                 case "stop": Server.Stop(); break;
                 default: throw new ArgumentException("unknown command server " + a[1]);

@@ -592,7 +592,7 @@ namespace IXTEVIO.Models
 			if (IsControllable && _groundedTime < TimeBetweenJump)
 				return;
 			
-			_tempDisableGroundedCheck = true;
+			TempDisableGroundedCheck = true;
 			IsGrounded = false;
 			_animator.SetTrigger ("Jump");
 

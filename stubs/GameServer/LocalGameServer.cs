@@ -10,7 +10,7 @@ namespace GameServer
 {
     public class LocalGameServer
     {
-        public int Version = 1;
+        public string Version = "1";
         public double ClockOffsetSeconds;
 
         private HttpListener _listener;
@@ -60,13 +60,13 @@ namespace GameServer
             }
         }
 
-        // GET /ver: the revision number; GET /: the server's clock in epoch milliseconds.
+        // GET /ver: the revision number (the text it was given); GET /: the server's clock in epoch milliseconds.
         private void Answer(HttpListenerContext context)
         {
             string path = context.Request.Url.AbsolutePath;
             string text = null;
             if (path == "/ver")
-                text = Version.ToString(CultureInfo.InvariantCulture);
+                text = Version;
             else if (path == "/")
                 text = ((long)(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + ClockOffsetSeconds * 1000)).ToString(CultureInfo.InvariantCulture);
 

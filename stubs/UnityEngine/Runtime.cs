@@ -148,6 +148,9 @@ namespace UnityEngine
     {
         static readonly bool Verbose = Environment.GetEnvironmentVariable("WOF_LOG") == "1";
 
+        // The host plays a release build.
+        public static bool isDebugBuild => false;
+
         static void Write(string kind, object message)
         {
             if (Verbose) Console.Error.WriteLine(kind + message);

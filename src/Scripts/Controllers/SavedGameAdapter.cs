@@ -11,6 +11,7 @@ namespace IXTEVIO.Controllers
 		private ISavedGameMetadata _openedMeta;
 		private ISavedGameClient _client;
 		private int _mode;
+		private float _lastSavedTime;
 	
 		//mode 0 - read
 		//mode 1 - write
@@ -56,6 +57,15 @@ namespace IXTEVIO.Controllers
 	
 		private void OnSavedGameOpened(SavedGameRequestStatus status, ISavedGameMetadata meta)
 		{
+			if (status != SavedGameRequestStatus.Success)
+			{
+				if (_mode == 0 && OnReadSavedGameFailed != null)
+					OnReadSavedGameFailed();
+				else if (_mode == 1 && OnWriteSavedGameFailed != null)
+					OnWriteSavedGameFailed();
+				return;
+			}
+
 			_openedMeta = meta;
 		
 			if (_mode == 0)
@@ -64,7 +74,8 @@ namespace IXTEVIO.Controllers
 			}
 			else if (_mode == 1)
 			{
-				float t = Time.realtimeSinceStartup;
+				float t = Time.realtimeSinceStartup - _lastSavedTime;
+				_lastSavedTime = Time.realtimeSinceStartup;
 				var s = System.TimeSpan.FromSeconds((double)t) + _openedMeta.TotalTimePlayed;
 				var i = new SavedGameMetadataUpdate.Builder();
 				var re = i.WithUpdatedPlayedTime(s).Build();

@@ -56,17 +56,18 @@ namespace IXTEVIO.Controllers
             if (callback != null)
             {
                 TimeRequestResult result;
-                if (string.IsNullOrEmpty(www.error))
+                double serverMilliseconds;
+                if (string.IsNullOrEmpty(www.error) && double.TryParse(www.text, out serverMilliseconds))
                 {
                     var deltaTime = includeRequestTime ? RealTime.time - requestTime : 0;
 
-                    var seconds = double.Parse(www.text) / 1000d + deltaTime;
+                    var seconds = serverMilliseconds / 1000d + deltaTime;
                     result = new TimeRequestResult(seconds);
                     LastRequestResult = result;
                 }
                 else
                 {
-                    result = new TimeRequestResult(www.error);
+                    result = new TimeRequestResult(string.IsNullOrEmpty(www.error) ? "Invalid server time" : www.error);
                 }
 
                 callback(result);

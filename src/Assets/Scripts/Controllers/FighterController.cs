@@ -55,6 +55,12 @@ namespace IXTEVIO.Controllers
         private IRealTimeMultiplayerClient _realTime;
         private Coroutine _sendUpdateRoutine;
 
+        // The methods a peer may call by name, with the number of arguments each reads.
+        private static readonly Dictionary<string, int> RPCArgumentCounts = new Dictionary<string, int>
+        {
+            { "Jump", 0 }, { "GND", 0 }, { "KFB", 0 }, { "D", 1 }, { "P", 1 }, { "B", 0 }
+        };
+
         public ArrowPointing ArrowPointer { get; set; }
 
         protected override void OnPropertyChanged(string propName)
@@ -391,7 +397,9 @@ namespace IXTEVIO.Controllers
                 HP = _currentState.HP.Value;
             }
 
-            if (!string.IsNullOrEmpty(_currentState.RPCName))
+            int rpcArgumentCount;
+            if (!string.IsNullOrEmpty(_currentState.RPCName) && RPCArgumentCounts.TryGetValue(_currentState.RPCName, out rpcArgumentCount)
+                && (_currentState.RPCArgs == null ? 0 : _currentState.RPCArgs.Length) >= rpcArgumentCount)
             {
                 var eventDelegate = new EventDelegate(this, _currentState.RPCName);
                 eventDelegate.Execute();

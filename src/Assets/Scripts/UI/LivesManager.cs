@@ -101,6 +101,8 @@ public class LivesManager : MonoBehaviour
             StopAllCoroutines();
             StartCoroutine(TickingRoutine());
         }
+        else
+            _initializing = false;
 
     }
 
@@ -136,7 +138,7 @@ public class LivesManager : MonoBehaviour
 
                 if (livesToIncrease > 0)
                 {
-                    IncreaseLife(livesToIncrease, currentServerTime.TotalSeconds);
+                    IncreaseLife(livesToIncrease, currentServerTime.TotalSeconds - totalSeconds);
                 }
 
                 if ((int)_saved.Lives < MaxLives)

@@ -19,7 +19,7 @@ public class AdsManager : MonoBehaviour
     {
         if (Advertisement.isSupported)
         {
-            Advertisement.Initialize(UnityAdsId, true);
+            Advertisement.Initialize(UnityAdsId, Debug.isDebugBuild);
         }
         AdColony.Configure(gameVersion,
                    AdColonyAdsId,

@@ -193,8 +193,12 @@ namespace IXTEVIO.Managers {
             {
                 if (string.IsNullOrEmpty(www.error))
                 {
-                    int vNumber = int.Parse(www.text);
-                    if (vNumber > GameRevisionNumber)
+                    int vNumber;
+                    if (!int.TryParse(www.text, out vNumber))
+                    {
+                        OnGetRevisionNumberFailed();
+                    }
+                    else if (vNumber > GameRevisionNumber)
                     {
                         if (PopupManager_)
                         {

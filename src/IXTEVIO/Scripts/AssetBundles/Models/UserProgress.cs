@@ -296,7 +296,7 @@ namespace IXTEVIO.Models
             if (equiped)
                 this.EquipedItems[typeId] = modifiedId;
             else
-                this.EquipedItems[typeId] = null;
+                this.EquipedItems[typeId] = string.Empty;
             if (Gender == 0)
                 this["f_e"] = f_equipedItems;
             else
@@ -383,8 +383,7 @@ namespace IXTEVIO.Models
                 {
                     var ownedItem = ousit[i];
                     if (ownedItem != string.Empty)
-                        ownedItem = ownedItem.Split('-')[0];
-                    _ownedItems.Add(ownedItem);
+                        AddOwnedItem(ownedItem.Split('-')[0]);
                 }
                 m_equipedItems = new List<object>(ousit);
                 this["m_e"] = m_equipedItems;
@@ -412,8 +411,7 @@ namespace IXTEVIO.Models
                 {
                     var ownedItem = ousit[i];
                     if (ownedItem != string.Empty)
-                        ownedItem = ownedItem.Split('-')[0];
-                    _ownedItems.Add(ownedItem);
+                        AddOwnedItem(ownedItem.Split('-')[0]);
                 }
                 f_equipedItems = new List<object>(ousit);
                 this["f_e"] = f_equipedItems;
@@ -587,7 +585,8 @@ namespace IXTEVIO.Models
             }
             else
             {
-                SaveCurrentState(currentPlayedTime);
+                SaveCurrentState(currentPlayedTime - _lastSavedTime);
+                _lastSavedTime = currentPlayedTime;
             }
         }
 

@@ -104,7 +104,7 @@ public class RTMListener : RealTimeMultiplayerListener
 				{
 					OnReceivedNewInitState(senderId, gstate);
 				}
-				if (InitStates.Keys.Count == Realtime.GetConnectedParticipants().Count - 1)
+				if (InitStates.Keys.Count == Realtime.GetConnectedParticipants().Count - 1 && OnReceivedAllInitStates != null)
 				{
 					OnReceivedAllInitStates();
 				}

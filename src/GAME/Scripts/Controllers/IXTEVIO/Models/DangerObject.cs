@@ -33,7 +33,7 @@ namespace IXTEVIO.Models
 			if (!_activated)
 			{
 				ActivateDamage();
-				_activated = true;
+				_activated = OneShot;
 			}
 		}
     }

@@ -42,6 +42,8 @@ namespace IXTEVIO.Models
 
         public void Play()
         {
+            if (_particles == null)
+                Start();
             if (!gameObject.activeInHierarchy)
             {
                 gameObject.SetActive(true);
@@ -57,6 +59,8 @@ namespace IXTEVIO.Models
 
         public void Pause()
         {
+            if (_particles == null)
+                Start();
             for (int i = 0; i < _particles.Count; i++)
             {
                 ParticleSystem p = _particles[i];
@@ -66,6 +70,8 @@ namespace IXTEVIO.Models
 
         public void Stop()
         {
+            if (_particles == null)
+                Start();
             for (int i = 0; i < _particles.Count; i++)
             {
                 ParticleSystem p = _particles[i];

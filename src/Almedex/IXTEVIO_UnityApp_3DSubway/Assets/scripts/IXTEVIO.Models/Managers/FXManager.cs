@@ -10,7 +10,7 @@ namespace IXTEVIO.Models
 
         public FXAsset[] FXAssetList;
 
-        private Dictionary<string, FXItem[]> _preloadedFXs;
+        private Dictionary<string, FXItem[]> _preloadedFXs = new Dictionary<string, FXItem[]>();
         private bool _initialized;
 
         public static FXManager Instance
