@@ -91,7 +91,7 @@ namespace Example
                 case "gui": Engine.ClickGui(Tail(line, 1)); return "";
                 case "signin": PlayGamesHost.PlayerName = Tail(line, 1); return "";
                 case "signout": PlayGamesPlatform.Instance.SignOut(); return "";
-                case "ad": AdsHost.MakeRewardAvailable((int)Number(a[2])); return "";
+                case "ad": AdsHost.MakeRewardAvailable((int)Number(a[2]), a[1] != "skip"); return "";
                 case "fb":
                     if (a[1] == "user") FBHost.SetUser(a[2], string.Join(" ", a.GetRange(3, a.Count - 3)));
                     else FBHost.AddFriend(a[2], string.Join(" ", a.GetRange(3, a.Count - 4)), int.Parse(a[a.Count - 1]));

@@ -67,9 +67,9 @@ public static class AdColony
         if (!IsV4VCAvailable(zoneId))
             return false;
         AdsHost.RewardAvailable = false;
-        Engine.Record("ad reward " + zoneId + " +" + AdsHost.RewardAmount);
+        Engine.Record((AdsHost.RewardWatched ? "ad reward " : "ad skipped ") + zoneId + " +" + AdsHost.RewardAmount);
         if (OnV4VCResult != null)
-            OnV4VCResult(true, zoneId, AdsHost.RewardAmount);
+            OnV4VCResult(AdsHost.RewardWatched, zoneId, AdsHost.RewardAmount);
         return true;
     }
 
@@ -102,6 +102,7 @@ public static class AdsHost
 {
     internal static bool RewardAvailable;
     internal static int RewardAmount;
+    internal static bool RewardWatched;
 
     public static void Reset()
     {
@@ -110,9 +111,11 @@ public static class AdsHost
         AdColony.Reset();
     }
 
-    public static void MakeRewardAvailable(int amount)
+    // The viewer watches the video to its end, or skips it.
+    public static void MakeRewardAvailable(int amount, bool watched = true)
     {
         RewardAvailable = true;
         RewardAmount = amount;
+        RewardWatched = watched;
     }
 }

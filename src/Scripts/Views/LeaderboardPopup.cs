@@ -194,7 +194,8 @@ namespace IXTEVIO.Views
 							LoadingIndicator.Hide();
 						}
 					}
-				
+					else
+						LoadingIndicator.Hide();
 				}
 				else{
 					LoadingIndicator.Hide();

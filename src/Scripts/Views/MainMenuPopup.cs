@@ -54,6 +54,7 @@ namespace IXTEVIO.Views
 			}
 		
 			gm.JustLoaded = false;
+			AdColony.OnV4VCResult += OnV4VCResult;
 
 			var lm = FindObjectOfType<LivesManager>();
 			if (lm)
@@ -62,8 +63,19 @@ namespace IXTEVIO.Views
 	
 		public void OnWatchAdButtonClicked()
 		{
-			_clickAds = true;
+			_clickAds = AdsManager.HasRewardVideo();
 			AdsManager.ShowRewardVideo();
+		}
+
+		// a skipped or failed reward video gives no life on resume
+		void OnV4VCResult(bool success, string zoneId, int amount)
+		{
+			_clickAds &= success;
+		}
+
+		void OnDestroy()
+		{
+			AdColony.OnV4VCResult -= OnV4VCResult;
 		}
 	
 		public void OnPlayButtonClicked()

@@ -43,6 +43,7 @@ namespace IXTEVIO.Views
                        if (!result.Cancelled && string.IsNullOrEmpty(result.Error))
                        {
                            ErrorLabel.gameObject.SetActive(false);
+                           LoadingIndicator.Hide();
 
                            if (result.ResultDictionary.ContainsKey("data"))
                            {
@@ -81,7 +82,6 @@ namespace IXTEVIO.Views
                                            }                                    
                                        }
                                    });
-                                   LoadingIndicator.Hide();
                                }
                            
                            }

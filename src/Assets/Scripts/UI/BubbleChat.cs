@@ -19,6 +19,7 @@ namespace IXTEVIO.Views
         public void Show(string message)
         {
             gameObject.SetActive(true);
+            OnEnable();
 
             if (MessageLabel)
                 this.MessageLabel.text = message;

@@ -22,6 +22,7 @@ namespace IXTEVIO.Views
 		IEnumerator OpenFacebookPage()
 		{
 			_opening = true;
+			_paused = false;
 			Application.OpenURL ("fb://page/000000000000000");
 			yield return new WaitForSeconds (1f);
 			if (!_paused) {

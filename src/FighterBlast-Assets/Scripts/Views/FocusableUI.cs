@@ -84,7 +84,7 @@ namespace IXTEVIO.Views
 		// Called after all Update methods are executed and just before rendering
 		protected virtual void LateUpdate()
 		{
-			bool isFocus = UIKeyNavigation.current == _navigation;//check to see if the keyboard has focus on this particular object
+			bool isFocus = UIKeyNavigation.current == Navigation;//check to see if the keyboard has focus on this particular object
 			
 			if (isFocus != IsFocusted)//if the focus state changed. Here is the magic that triggers all button navigation using keyboard.
 			{
@@ -103,7 +103,7 @@ namespace IXTEVIO.Views
 			{
 				if (value)
 				{
-					focusSprite.enabled = true;//show the border sprite
+					if (focusSprite) focusSprite.enabled = true;//show the border sprite
 					
 					if (Navigation)
 					{
@@ -124,7 +124,7 @@ namespace IXTEVIO.Views
 				}
 				else
 				{
-					focusSprite.enabled = false;
+					if (focusSprite) focusSprite.enabled = false;
 					
 					if (Navigation)
 					{
@@ -134,7 +134,7 @@ namespace IXTEVIO.Views
 			}
 			catch (System.NullReferenceException)
 			{
-				//for those object without sprite in child (exa:chat type button in chat panel).
+				//objects without sprite in child (exa:chat type button in chat panel) are checked above.
 			}
 		}
 		

@@ -58,6 +58,8 @@ namespace IXTEVIO.Views
 
 		void OnV4VCResult(bool success, string cName, int reward)
 		{
+			if (!success)
+				return;
 			var saved = Models.UserProgress.CurrentSaved;
 			saved.Money += reward;
 			Models.UserProgress.Save(Time.realtimeSinceStartup, null);
@@ -382,7 +384,7 @@ namespace IXTEVIO.Views
 				// win increment
 				string aId = mode > 1 ? "ACHIEVEMENT_CONTENDER_ID" : "ACHIEVEMENT_FIRST_WIN_ID";
 				var arch = ggPlay.GetAchievement(aId);
-				if(!arch.IsUnlocked)
+				if(win && !arch.IsUnlocked)
 				{
 					ggPlay.IncrementAchievement(aId,1,null);
 				}

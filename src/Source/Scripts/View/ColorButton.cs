@@ -28,7 +28,7 @@ namespace IXTEVIO.Views
                         spriteColor = Color.green;
                         break;
                     case ItemColors.Orange:
-                        spriteColor = new Color(255f, 0.51f, 0f);
+                        spriteColor = new Color(1f, 0.51f, 0f);
                         break;
                     case ItemColors.Purple:
                         spriteColor = new Color(0.5f, 0f, 0.5f);

@@ -55,22 +55,25 @@ namespace IXTEVIO.Views {
 		
 		public void OnOkButtonClicked() {
 			if (OkCallback != null) {
-				OkCallback();
+				var callback = OkCallback;
                 OkCallback = null;
+				callback();
             }
 		}
 		
 		public void OnYesButtonClicked() {
 			if (YesNoCallback != null) {
-				YesNoCallback(true);
+				var callback = YesNoCallback;
                 YesNoCallback = null;
+				callback(true);
             }
 		}
 		
 		public void OnNoButtonClicked() {
 			if (YesNoCallback != null) {
-				YesNoCallback(false);
+				var callback = YesNoCallback;
                 YesNoCallback = null;
+				callback(false);
             }
 		}
 

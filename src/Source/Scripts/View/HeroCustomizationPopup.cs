@@ -31,13 +31,13 @@ namespace IXTEVIO.Views
 
         private void OnEnable()
         {
-            // backup for exit without submit
-            _validEquipedItems = new List<object>(_currentSaved.GetEquipedItemList());
-
             if (_currentSaved == null)
             {
                 return;
             }
+
+            // backup for exit without submit
+            _validEquipedItems = new List<object>(_currentSaved.GetEquipedItemList());
 
             if (_currentSaved.Gender == 0)
             {
@@ -255,6 +255,10 @@ namespace IXTEVIO.Views
                         {
                             _debts[i] = 0;
                         }
+                    }
+                    else
+                    {
+                        _debts[i] = 0;
                     }
                 }
 
