@@ -72,6 +72,7 @@ namespace WrathOfFighters.Tests
             Assert.Equal(1, Fighter("Ann").transform.position.y, 3);
             Assert.True(Fighter("Ann").IsGrounded);
             Assert.Contains("rpc=Jump()", Run("sent", "press Jump", "wait 0.1", "sent"));
+            Assert.True(Fighter("Ann").TempDisableGroundedCheck); // for 0.2 s after each take-off
 
             Run("peer say p1 2,49,1,1,1", "wait 0.2");
             var bob = Fighter("Bob");
@@ -79,6 +80,9 @@ namespace WrathOfFighters.Tests
             Assert.Equal(1, bob.FacingDir);
             Run("peer say p1 3,256,B");
             Assert.True(bob.Flying);
+            // only the known RPCs run, with their arguments; a repeated init state is kept
+            Run("peer say p1 3,256,P", "peer say p1 3,256,Die", "peer say p1 " + InitState("Bob"), "wait 0.2");
+            Assert.False(bob.Dead);
             BobAt(-3, 1);
             Assert.InRange(bob.transform.position.x, -3.1f, -2.9f);
         }
@@ -167,6 +171,7 @@ namespace WrathOfFighters.Tests
             Run("wait 8");
             var shown = Show();
             Assert.Contains("TitleLabel: YOU LOSE!", shown);
+            Assert.DoesNotContain("achievement", shown);
             Assert.Equal(Fighter("Bob").transform.position.x, GameObject.Find("Main Camera").transform.position.x, 1);
             Assert.Contains("LivesLabel: 4", shown);
             Assert.Equal("1", Saved("lo"));
@@ -191,6 +196,17 @@ namespace WrathOfFighters.Tests
             string shown = Run("click AdsButton", "wait 3", "show");
             Assert.Contains("ad reward vz-reward +50", shown);
             Assert.Equal("590", Saved("mo"));
+        }
+
+        [Fact]
+        public void ASkippedGameOverAdPaysNothing()
+        {
+            Match();
+            Run("ad skip 50", "peer say p1 3,64,0", "wait 8");
+            string shown = Run("click AdsButton", "wait 3", "show");
+            Assert.Contains("ad skipped vz-reward +50", shown);
+            Assert.DoesNotContain("popup RewardPopup", shown);
+            Assert.Equal("540", Saved("mo"));
         }
 
         [Fact]

@@ -57,6 +57,10 @@ namespace WrathOfFighters.Tests
             Assert.False(p.IsOwnedItem("Qs8hVc3X-blue"));
             p.UnEquipItem(ItemTypes.Shirt);
             Assert.Equal("", p.GetEquipedItemId(ItemTypes.Shirt));
+            p.SetEquipedItems(ItemTypes.Hat, "Hb7RwN2c", false);
+            p.GetEquipedItemDetails(Parser());
+            p.AddEquipedItemsToOwnedItems();
+            Assert.Equal("", p.GetEquipedItemId(ItemTypes.Hat));
         }
 
         [Fact]

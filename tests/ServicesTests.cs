@@ -36,6 +36,15 @@ namespace WrathOfFighters.Tests
         }
 
         [Fact]
+        public void ARegainedLifeKeepsThePartOfTheNextCountdownAlreadyRun()
+        {
+            CloudSave("{\"li\":3,\"llt\":" + (long)(ServerNow() - 15) + "}");
+            Menu();
+            Assert.Contains("LivesLabel: 4(+1 in 00:0", Run("wait 1", "show"));
+            Assert.InRange(double.Parse(Saved("llt")), ServerNow() - 7, ServerNow() - 4);
+        }
+
+        [Fact]
         public void LivesRegainedAtOnceStopAtFive()
         {
             CloudSave("{\"li\":1,\"llt\":" + (long)(ServerNow() - 100) + "}");
@@ -54,7 +63,7 @@ namespace WrathOfFighters.Tests
             Assert.Contains("MusicOff: Music: off", shown);
             Assert.Equal(0f, PlayerPrefs.GetFloat("sfx", 1));
             Assert.Equal(0f, Find<AudioSource>("HomeScreenMenu").volume);
-            shown = Run("click FacebookButton", "wait 1.5", "show");
+            shown = Run("pause", "resume", "click FacebookButton", "wait 1.5", "show");
             Assert.Contains("url fb://page/000000000000000", shown);
             Assert.Contains("url https://m.facebook.com/ExampleGameStudio", shown);
             Assert.Contains("popup AboutPopup", Run("click AboutButton", "show", "press Escape"));
@@ -82,6 +91,14 @@ namespace WrathOfFighters.Tests
             Assert.Contains("popup FriendsBoard", shown);
             Assert.Contains("fb request Come and Face me bro!!", shown);
             Assert.Contains("fb invite https://fb.me/APP_LINK_ID", Run("click CloseButton", "click InviteButton", "show"));
+        }
+
+        [Fact]
+        public void TheFriendsBoardWithoutFriendsStopsLoading()
+        {
+            Menu();
+            Run("fb user u1 Ann Smith", "click LeaderboardButton", "click SignInButton", "wait 1");
+            Assert.DoesNotContain("LoadingLabel", Run("click FriendsButton", "wait 1", "show"));
         }
 
         [Fact]
@@ -115,7 +132,9 @@ namespace WrathOfFighters.Tests
             Assert.False(GameObject.Find("AdsButton"));
             Run("ad reward 1", "wait 0.1");
             Assert.True(GameObject.Find("AdsButton"));
-            string shown = Run("click AdsButton", "pause", "resume", "show");
+            Run("ad skip 1", "click AdsButton", "pause", "resume");
+            Assert.Equal("4", Saved("li"));
+            string shown = Run("ad reward 1", "click AdsButton", "pause", "resume", "show");
             Assert.Contains("popup RewardPopup", shown);
             Assert.Equal("5", Saved("li"));
             Assert.False(GameObject.Find("AdsButton"));
@@ -147,9 +166,9 @@ namespace WrathOfFighters.Tests
             Run("click NoButton");
             Assert.Equal(false, answer);
             bool ok = false;
-            dialog.SetOkButton("Fine", () => ok = true);
+            dialog.SetOkButton("Fine", () => dialog.SetOkButton("Next", () => ok = true));
             Assert.False(GameObject.Find("YesButton"));
-            Run("click OkButton");
+            Run("click OkButton", "click OkButton");
             Assert.True(ok);
 
             LoadingIndicator.Show(true, false, false);

@@ -53,6 +53,11 @@ namespace WrathOfFighters.Tests
             Assert.Contains("TotalCostLabel: -200", Show());
             Run("click " + Item("z5DHPA27"));
             Assert.Contains("TotalCostLabel: 0", Show());
+
+            // back to the hat chosen at the last apply
+            Run("press Escape", "click HatIcon");
+            Run("click " + Item("none"), "click ApplyButton", "click " + Item("Kq3mT8vZ"));
+            Assert.Contains("TotalCostLabel: 0", Run("click " + Item("none"), "show"));
         }
 
         [Fact]

@@ -23,6 +23,13 @@ namespace WrathOfFighters.Tests
         }
 
         [Fact]
+        public void AVersionAnswerThatIsNoNumberShowsNoInternet()
+        {
+            Run("server version <html>", "wait 1");
+            Assert.Contains("popup NoInternetPopup", Show());
+        }
+
+        [Fact]
         public void ServerDownShowsNoInternetWhoseRetryQuits()
         {
             Run("server stop", "wait 1");
