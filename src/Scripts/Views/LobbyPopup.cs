@@ -101,7 +101,7 @@ namespace IXTEVIO.Views
 				if(p.ParticipantId != _rtm.Realtime.GetSelf().ParticipantId) {
 					GameState gs = _rtm.InitStates[p.ParticipantId];
 
-					var isMale = gs.GetInt("g",0) == 1;
+					var isMale = gs.GetInt("g",UserGender.Female) == UserGender.Male;
 					
 					var infoUI = isMale ? MaleUserInfoUIs[i] : FemaleUserInfoUIs[i];
 					infoUI.gameObject.SetActive (true);

@@ -17,13 +17,13 @@ namespace IXTEVIO.Views
 
         public void OnMaleButtonClicked()
         {
-            UserProgress.CurrentSaved.Gender = 1;
+            UserProgress.CurrentSaved.Gender = UserGender.Male;
             ClosePopup();
         }
 
         public void OnFemaleButtonClicked()
         {
-            UserProgress.CurrentSaved.Gender = 0;
+            UserProgress.CurrentSaved.Gender = UserGender.Female;
             ClosePopup();
         }
 

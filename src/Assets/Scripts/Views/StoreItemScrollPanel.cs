@@ -26,7 +26,7 @@ namespace IXTEVIO.Views
         {
             if(Grids.Length > 1 && _initalized)
             {
-                bool male = UserProgress.CurrentSaved.Gender == 1;
+                bool male = UserProgress.CurrentSaved.Gender == UserGender.Male;
                 if (male)
                 {
                     Grids[0].gameObject.SetActive(true);

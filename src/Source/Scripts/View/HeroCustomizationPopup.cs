@@ -39,7 +39,7 @@ namespace IXTEVIO.Views
             // backup for exit without submit
             _validEquipedItems = new List<object>(_currentSaved.GetEquipedItemList());
 
-            if (_currentSaved.Gender == 0)
+            if (_currentSaved.Gender == UserGender.Female)
             {
                 MyMaleCharacter.gameObject.SetActive(false);
                 MyFemaleCharacter.gameObject.SetActive(true);
@@ -152,7 +152,7 @@ namespace IXTEVIO.Views
                 ColorPallete.ClearSelection();
 
                 // Recover the hero
-                FighterCustomization hero = _currentSaved.Gender == 0 ? MyFemaleCharacter : MyMaleCharacter;
+                FighterCustomization hero = _currentSaved.Gender == UserGender.Female ? MyFemaleCharacter : MyMaleCharacter;
                 hero.Init();
 
                 DisplayingGroup.SetActive(false);
@@ -183,7 +183,7 @@ namespace IXTEVIO.Views
                 itemKey += "-" + color.ToString().ToLower();
             }
 
-            bool isFemale = UserProgress.CurrentSaved.Gender == 0;
+            bool isFemale = UserProgress.CurrentSaved.Gender == UserGender.Female;
 
             ItemTypes type = item.Type;
 
@@ -249,7 +249,7 @@ namespace IXTEVIO.Views
                         string slotID = o.ToString().Split('-')[0];
                         if (!_currentSaved.IsOwnedItem(slotID))
                         {
-                            _debts[i] = DataParser.GetPriceOf(slotID, (ItemTypes)i, _currentSaved.Gender == 1);
+                            _debts[i] = DataParser.GetPriceOf(slotID, (ItemTypes)i, _currentSaved.Gender == UserGender.Male);
                         }
                         else
                         {

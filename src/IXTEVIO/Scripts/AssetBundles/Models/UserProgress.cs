@@ -190,13 +190,13 @@ namespace IXTEVIO.Models
         {
             get
             {
-                return (Gender == 0) ? f_equipedItems : m_equipedItems;
+                return (Gender == UserGender.Female) ? f_equipedItems : m_equipedItems;
             }
         }
 
         public List<object> GetEquipedItemList()
         {
-            return (_gender == 0) ? f_equipedItems : m_equipedItems;
+            return (_gender == UserGender.Female) ? f_equipedItems : m_equipedItems;
         }
 
         public void EquipItem(string itemId, ItemTypes type)
@@ -230,7 +230,7 @@ namespace IXTEVIO.Models
 
         public void SetEquipedItemList(List<object> equipedItems)
         {
-            if (_gender == 0)
+            if (_gender == UserGender.Female)
             {
                 f_equipedItems = equipedItems;
                 this["f_e"] = f_equipedItems;
@@ -297,7 +297,7 @@ namespace IXTEVIO.Models
                 this.EquipedItems[typeId] = modifiedId;
             else
                 this.EquipedItems[typeId] = string.Empty;
-            if (Gender == 0)
+            if (Gender == UserGender.Female)
                 this["f_e"] = f_equipedItems;
             else
                 this["m_e"] = m_equipedItems;
@@ -321,7 +321,7 @@ namespace IXTEVIO.Models
                 var itemId = equipedItems[i].ToString().Split('-')[0];
                 if (itemId == "none")
                     continue;
-                var itemDetail = parser.GetDetailOf(itemId, (ItemTypes)i, Gender == 1);
+                var itemDetail = parser.GetDetailOf(itemId, (ItemTypes)i, Gender == UserGender.Male);
                 if (itemDetail != null)
                     _equipedDetails.Add(itemDetail);
             }
@@ -343,7 +343,7 @@ namespace IXTEVIO.Models
 
         protected override void OnInitialized()
         {
-            _gender = GetInt("ge", 1);
+            _gender = GetInt("ge", UserGender.Male);
             _displayName = GetString("na", PlayGamesPlatform.Instance.GetUserDisplayName());
             _lives = GetInt("li", 5);
             _money = GetInt("mo", 500);

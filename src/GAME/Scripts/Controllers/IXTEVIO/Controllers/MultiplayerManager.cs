@@ -199,13 +199,13 @@ namespace IXTEVIO.Controllers
 				bool isMale = false;
 				if (isMe)
 				{
-					isMale = UserProgress.CurrentSaved.Gender == 1;
+					isMale = UserProgress.CurrentSaved.Gender == UserGender.Male;
 					prefab = isMale ? MalePrefabs[0] : FemalePrefabs[0];
 				}
 				else
 				{
 					initState = _rtm.InitStates[pID];
-					isMale = initState.GetInt("g", 0) == 1;
+					isMale = initState.GetInt("g", UserGender.Female) == UserGender.Male;
 					if (isMale)
 					{
 						prefab = MalePrefabs[prefabIndex++];
