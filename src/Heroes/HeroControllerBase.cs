@@ -322,7 +322,7 @@ namespace IXTEVIO.Models
 			_jumpKicking = false;
 			_pickingObjectName = string.Empty;
 			_won = false;
-			_currentNegativeBuff = IXTEVIO.Enums.NegativeBuffs.None;
+			_currentNegativeBuff = NegativeBuffs.None;
 
 			HP = TotalHitPoint;
 			Dead = false;
@@ -817,7 +817,6 @@ namespace IXTEVIO.Models
 
 					bool canTurn = !Flying
 				                   && !DizzyRun
-				                   && !DizzyRun
 				                   && (tagHash != -1221006659)
 				                   && (tagHash != 1120793263)
 					;
@@ -1059,8 +1058,7 @@ namespace IXTEVIO.Models
 		protected virtual void InflictDamage (Transform victim)
 		{
 			if (victim) {
-				HeroControllerBase otherPlayer = null;
-				otherPlayer = victim.GetComponent<HeroControllerBase> ();
+				HeroControllerBase otherPlayer = victim.GetComponent<HeroControllerBase> ();
 
 				if (otherPlayer && otherPlayer.HP > 0 && otherPlayer != this) {
 					ShakeIfPossible ();

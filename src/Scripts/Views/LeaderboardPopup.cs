@@ -23,8 +23,7 @@ namespace IXTEVIO.Views
 				return 0;
 		
 			string nums = Score.Remove(0, 1);
-			int num = int.Parse(nums.Substring(0, 4));
-			return num;
+			return int.Parse(nums.Substring(0, 4));
 		}
 	
 		public int GetLose()
@@ -36,8 +35,7 @@ namespace IXTEVIO.Views
 				return 0;
 		
 			string nums = Score.Remove(0, 1);
-			int num = int.Parse(nums.Substring(4, 4));
-			return num;
+			return int.Parse(nums.Substring(4, 4));
 		}
 	}
 

@@ -655,7 +655,7 @@ namespace IXTEVIO.Controllers
 
         void B()
         {
-            BlownAway((int)FacingDir);
+            BlownAway(FacingDir);
         }
 
         protected override void BlownAway(int direction)

@@ -26,8 +26,7 @@ public class AdsManager : MonoBehaviour
                    AdColonyZoneIds);
 
         var iOSAd = string.Empty;
-        var androidAd = string.Empty;
-        androidAd = this.VungleAdsId;
+        var androidAd = this.VungleAdsId;
         Vungle.init(androidAd, iOSAd, string.Empty);
 
         _instance = this;

@@ -103,7 +103,7 @@ namespace IXTEVIO.Models
         {
             IsActive = false;
             Holder = holder;
-            LastUser = (FighterController)(object)holder;
+            LastUser = (FighterController)holder;
             selfRigid2D.gravityScale = 0;
             gameObject.layer = 10;
             if (WType == WeaponTypes.MeleeWeapons)

@@ -31,7 +31,7 @@ namespace IXTEVIO.Views
                     for (int i = 0; i < r.Length; i++)
                     {
                         ItemColors c = (ItemColors)r.GetValue(i);
-                        if (((int)c) == (int)ItemColors.None)
+                        if (c == ItemColors.None)
                         {
                             continue;
                         }
@@ -53,7 +53,7 @@ namespace IXTEVIO.Views
                 ItemColors colors = item.Colors;
                 SelectedItem = item;
 
-                if ((int)colors != (int)ItemColors.None)
+                if (colors != ItemColors.None)
                 {
                     InitColorList();
 
@@ -80,7 +80,7 @@ namespace IXTEVIO.Views
                     HideColorButtons();
                 }
 
-                SelectedColor = (int)colors != (int)ItemColors.None ? Buttons[0].CurrentColor : ItemColors.None;
+                SelectedColor = colors != ItemColors.None ? Buttons[0].CurrentColor : ItemColors.None;
                 Customization.UpdateCustomization();
             }
 

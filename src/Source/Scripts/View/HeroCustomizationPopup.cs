@@ -72,7 +72,7 @@ namespace IXTEVIO.Views
             int nextLevelExp = level * 100 + (level / 10) * 125;
 
             LevelLabel.text = level.ToString();
-            XPBar.value = (float)exp / (float)nextLevelExp;
+            XPBar.value = (float)exp / nextLevelExp;
         }
 
         private int GetDebt()
@@ -178,7 +178,7 @@ namespace IXTEVIO.Views
 
             string itemKey = item.ID;
 
-            if ((int)color != (int)ItemColors.None)
+            if (color != ItemColors.None)
             {
                 itemKey += "-" + color.ToString().ToLower();
             }

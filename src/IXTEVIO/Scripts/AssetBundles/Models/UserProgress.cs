@@ -128,7 +128,7 @@ namespace IXTEVIO.Models
             }
             set
             {
-                if (!(_lose != value))
+                if (_lose == value)
                     return;
                 _lose = value;
                 this["lo"] = _lose;
@@ -142,7 +142,7 @@ namespace IXTEVIO.Models
             }
             set
             {
-                if (!(_level != value))
+                if (_level == value)
                     return;
                 _level = value;
                 this["lvl"] = _level;
@@ -156,7 +156,7 @@ namespace IXTEVIO.Models
             }
             set
             {
-                if (!(_exp != value))
+                if (_exp == value)
                     return;
                 _exp = value;
                 this["xp"] = _exp;

@@ -75,14 +75,12 @@ public class GameState : DictionaryBaseObject
 
     public void SetVector2(string fieldName, Vector2 value)
     {
-        float[] vec = new float[] { value.x, value.y };
-        this[fieldName] = vec;
+        this[fieldName] = new float[] { value.x, value.y };
     }
 
     public void SetVector3(string fieldName, Vector3 value)
     {
-        float[] vec = new float[] { value.x, value.y, value.z };
-        this[fieldName] = vec;
+        this[fieldName] = new float[] { value.x, value.y, value.z };
     }
 
     public void Reset()

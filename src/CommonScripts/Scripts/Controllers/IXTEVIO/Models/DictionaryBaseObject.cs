@@ -72,7 +72,7 @@ public abstract class DictionaryBaseObject
         object obj = this[key];
         if (obj != null)
         {
-            return this[key].ToString(); ;
+            return this[key].ToString();
         }
         return fallback;
     }
@@ -161,8 +161,7 @@ public abstract class DictionaryBaseObject
     {
         if (HasKey(key))
         {
-            List<object> list = (List<object>)this[key];
-            return list;
+            return (List<object>)this[key];
         }
         return null;
     }
@@ -174,8 +173,7 @@ public abstract class DictionaryBaseObject
             object value = this[key];
             if (value != null)
             {
-                T[] array = (T[])value;
-                return array;
+                return (T[])value;
             }
         }
         return null;

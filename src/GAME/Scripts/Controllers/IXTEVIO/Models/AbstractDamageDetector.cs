@@ -5,7 +5,7 @@ public class AbstractDamageDetector : ModifiedMono {
 
 	public Vector2 BoxSize;
 
-	public Vector2 Position { get { return (Vector2) selfTransform.position; } }
+	public Vector2 Position { get { return selfTransform.position; } }
 
 	
 }
