@@ -76,10 +76,10 @@ namespace IXTEVIO.Controllers
 			{
 				float t = Time.realtimeSinceStartup - _lastSavedTime;
 				_lastSavedTime = Time.realtimeSinceStartup;
-				var s = System.TimeSpan.FromSeconds((double)t) + _openedMeta.TotalTimePlayed;
-				var i = new SavedGameMetadataUpdate.Builder();
-				var re = i.WithUpdatedPlayedTime(s).Build();
-				_client.CommitUpdate(_openedMeta, re, UserProgress.CurrentSaved.ToBytes(), OnSavedGameUpdated);
+				var playedTime = System.TimeSpan.FromSeconds(t) + _openedMeta.TotalTimePlayed;
+				var builder = new SavedGameMetadataUpdate.Builder();
+				var update = builder.WithUpdatedPlayedTime(playedTime).Build();
+				_client.CommitUpdate(_openedMeta, update, UserProgress.CurrentSaved.ToBytes(), OnSavedGameUpdated);
 			
 			}
 		}

@@ -60,20 +60,20 @@ namespace IXTEVIO.Managers
             {
                 if (Application.loadedLevel == 2)
                 {
-                    if (!_lfm)
+                    if (!_livesManager)
                     {
-                        _lfm = FindObjectOfType<LivesManager>();
+                        _livesManager = FindObjectOfType<LivesManager>();
                     }
 
-                    if (_lfm && _lfm.IsError)
+                    if (_livesManager && _livesManager.IsError)
                     {
-                        if (!_lfm.IsInitialized)
+                        if (!_livesManager.IsInitialized)
                         {
-                            _lfm.Init();
+                            _livesManager.Init();
                         }
-                        else if(_lfm.IsChecking)
+                        else if(_livesManager.IsChecking)
                         {
-                            _lfm.UpdateCurrentLives();
+                            _livesManager.UpdateCurrentLives();
                         }
 
                     }
@@ -112,7 +112,7 @@ namespace IXTEVIO.Managers
         public WifiIcon WifiIcon;
 
         private DXPopupManager _popupManager;
-        private LivesManager _lfm;
+        private LivesManager _livesManager;
         #endregion
     }
 

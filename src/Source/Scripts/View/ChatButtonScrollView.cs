@@ -29,16 +29,16 @@ namespace IXTEVIO.Views
                 string message = Messages[i];
                 FocusableUI button = (FocusableUI)Instantiate(ButtonPrefab);
                 button.centerOfChild = CenterOnChild;
-                Transform transform = button.transform;
+                Transform buttonTransform = button.transform;
 
                 // 绑定UIScrollView
                 if (_scrollView)
                 {
-                    transform.gameObject.AddComponent<UIDragScrollView>().scrollView = _scrollView;
+                    buttonTransform.gameObject.AddComponent<UIDragScrollView>().scrollView = _scrollView;
                 }
 
-                Grid.AddChild(transform);
-                transform.localScale = Vector3.one;
+                Grid.AddChild(buttonTransform);
+                buttonTransform.localScale = Vector3.one;
 
                 // UIGrid重新布局时，排序混乱，暂时不知道原因
                 button.name = i.ToString();

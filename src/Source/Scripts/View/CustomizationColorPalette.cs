@@ -25,17 +25,17 @@ namespace IXTEVIO.Views
             {
                 if (this._colorList == null)
                 {
-                    Array r = Enum.GetValues(typeof(ItemColors));
-                    _colorList = new ItemColors[r.Length - 1];
-                    int _index = 0;
-                    for (int i = 0; i < r.Length; i++)
+                    Array colorValues = Enum.GetValues(typeof(ItemColors));
+                    _colorList = new ItemColors[colorValues.Length - 1];
+                    int index = 0;
+                    for (int i = 0; i < colorValues.Length; i++)
                     {
-                        ItemColors c = (ItemColors)r.GetValue(i);
+                        ItemColors c = (ItemColors)colorValues.GetValue(i);
                         if (c == ItemColors.None)
                         {
                             continue;
                         }
-                        _colorList[_index++] = c;
+                        _colorList[index++] = c;
                     }
                 }
             }

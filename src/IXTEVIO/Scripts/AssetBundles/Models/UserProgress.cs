@@ -362,7 +362,7 @@ namespace IXTEVIO.Models
             }
             if (m_equipedItems == null)
             {
-                string[] ousit = new string[]
+                string[] defaultItems = new string[]
                 {
                     string.Empty,
                     string.Empty,
@@ -379,18 +379,18 @@ namespace IXTEVIO.Models
                     string.Empty,
                     string.Empty
                 };
-                for (int i = 0; i < ousit.Length; i++)
+                for (int i = 0; i < defaultItems.Length; i++)
                 {
-                    var ownedItem = ousit[i];
+                    var ownedItem = defaultItems[i];
                     if (ownedItem != string.Empty)
                         AddOwnedItem(ownedItem.Split('-')[0]);
                 }
-                m_equipedItems = new List<object>(ousit);
+                m_equipedItems = new List<object>(defaultItems);
                 this["m_e"] = m_equipedItems;
             }
             if (f_equipedItems == null)
             {
-                string[] ousit = new string[]
+                string[] defaultItems = new string[]
                 {
                     string.Empty,
                     string.Empty,
@@ -407,13 +407,13 @@ namespace IXTEVIO.Models
                     string.Empty,
                     string.Empty
                 };
-                for (int i = 0; i < ousit.Length; i++)
+                for (int i = 0; i < defaultItems.Length; i++)
                 {
-                    var ownedItem = ousit[i];
+                    var ownedItem = defaultItems[i];
                     if (ownedItem != string.Empty)
                         AddOwnedItem(ownedItem.Split('-')[0]);
                 }
-                f_equipedItems = new List<object>(ousit);
+                f_equipedItems = new List<object>(defaultItems);
                 this["f_e"] = f_equipedItems;
             }
         }

@@ -107,17 +107,17 @@ namespace IXTEVIO.Views
 
         private void ChangeSprites(SpriteRenderer[] renderers, SpriteGroup sprGroup)
         {
-            foreach (SpriteRenderer shirt in renderers)
+            foreach (SpriteRenderer spriteRenderer in renderers)
             {
                 bool isFind = false;
                 if (sprGroup != null)
                 {
                     foreach (Sprite spr in sprGroup.sprites)
                     {
-                        if (spr.name == shirt.name)
+                        if (spr.name == spriteRenderer.name)
                         {
-                            shirt.gameObject.SetActive(true);
-                            shirt.sprite = spr;
+                            spriteRenderer.gameObject.SetActive(true);
+                            spriteRenderer.sprite = spr;
                             isFind = true;
                             break;
                         }
@@ -126,8 +126,8 @@ namespace IXTEVIO.Views
                 // spr not found, consider it invalid
                 if (isFind == false)
                 {
-                    shirt.sprite = null;
-                    shirt.gameObject.SetActive(false);
+                    spriteRenderer.sprite = null;
+                    spriteRenderer.gameObject.SetActive(false);
                 }
             }
         }
