@@ -621,7 +621,7 @@ namespace IXTEVIO.Models
 				}
 
 				HeroControllerBase otherPlayerNear = null;
-				int layerMask = (1 << 8) | (1 << 13);
+				int layerMask = (int)Layers.Human | (1 << 13);
 				Collider2D[] overlayColliders = Physics2D.OverlapCircleAll (GroundChecker.position, GroundCheckRadius, layerMask);
 				if (overlayColliders != null && overlayColliders.Length > 0) {
 					for (int i = 0; i < overlayColliders.Length; i++) {
@@ -641,7 +641,7 @@ namespace IXTEVIO.Models
 				}
 
 				if (!otherPlayerNear) {
-					RaycastHit2D[] infos = Physics2D.BoxCastAll (OtherPlayerDetector.Position, OtherPlayerDetector.BoxSize, 0, Vector2.right * FacingDir, 0, 1 << 8);
+					RaycastHit2D[] infos = Physics2D.BoxCastAll (OtherPlayerDetector.Position, OtherPlayerDetector.BoxSize, 0, Vector2.right * FacingDir, 0, (int)Layers.Human);
 					if (infos != null && infos.Length > 0) {
 						for (int i = 0; i < infos.Length; i++) {
 							RaycastHit2D info = infos [i];
@@ -861,7 +861,7 @@ namespace IXTEVIO.Models
 					RunningAttack = false;
 				}
 				if (_runningAttackDamage) {
-					RaycastHit2D info = Physics2D.BoxCast (KneeDetector.Position, KneeDetector.BoxSize, 0, Vector2.right * FacingDir, 0, 1 << 8);
+					RaycastHit2D info = Physics2D.BoxCast (KneeDetector.Position, KneeDetector.BoxSize, 0, Vector2.right * FacingDir, 0, (int)Layers.Human);
 					InflictDamage (info.transform);
 				}
 			}
@@ -873,7 +873,7 @@ namespace IXTEVIO.Models
 				if (IsGrounded) {
 					_jumpKicking = false;
 				} else {
-					RaycastHit2D info = Physics2D.BoxCast (JumpKickDetector.Position, JumpKickDetector.BoxSize, 0, Vector2.right * FacingDir, 0, 1 << 8);
+					RaycastHit2D info = Physics2D.BoxCast (JumpKickDetector.Position, JumpKickDetector.BoxSize, 0, Vector2.right * FacingDir, 0, (int)Layers.Human);
 					InflictDamage (info.transform);
 				}
 			}
@@ -1080,7 +1080,7 @@ namespace IXTEVIO.Models
 
 		public virtual void OnPunchDamageCheck ()
 		{
-			RaycastHit2D info = Physics2D.BoxCast (PunchDetector.Position, PunchDetector.BoxSize, 0, Vector2.right * FacingDir, 0, 1 << 8);
+			RaycastHit2D info = Physics2D.BoxCast (PunchDetector.Position, PunchDetector.BoxSize, 0, Vector2.right * FacingDir, 0, (int)Layers.Human);
 			InflictDamage (info.transform);
 		}
 
@@ -1089,7 +1089,7 @@ namespace IXTEVIO.Models
 			if (Combo == 15) {
 				_jumpKicking = true;
 			} else {
-				RaycastHit2D info = Physics2D.BoxCast (KickDetector.Position, KickDetector.BoxSize, 0, Vector2.right * FacingDir, 0, 1 << 8);
+				RaycastHit2D info = Physics2D.BoxCast (KickDetector.Position, KickDetector.BoxSize, 0, Vector2.right * FacingDir, 0, (int)Layers.Human);
 				InflictDamage (info.transform);
 				if (Combo == 6) {
 					Combo = 0;
@@ -1110,7 +1110,7 @@ namespace IXTEVIO.Models
 
 		public virtual void OnGroundPound ()
 		{
-			Collider2D[] infos = Physics2D.OverlapCircleAll (GroundChecker.position, 2, 1 << 8);
+			Collider2D[] infos = Physics2D.OverlapCircleAll (GroundChecker.position, 2, (int)Layers.Human);
 			if (infos != null && infos.Length > 0) {
 				for (int i = 0; i < infos.Length; i++) {
 					Collider2D info = infos [i];
