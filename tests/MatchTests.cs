@@ -7,7 +7,7 @@ using Xunit;
 
 namespace WrathOfFighters.Tests
 {
-    // Jobs 10 to 14 and 19: the lobby, the match, the level's objects, game over, camera and effects, touch input.
+    // The lobby, the match, the level's objects, game over, camera and effects, touch input.
     public class MatchTests : GameTest
     {
         static FighterController Fighter(string name) => Find<FighterController>(name);

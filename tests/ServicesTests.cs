@@ -5,7 +5,7 @@ using Xunit;
 
 namespace WrathOfFighters.Tests
 {
-    // Jobs 6, 8, 9, 15 to 18: lives, settings, Facebook, connectivity, ads, the Android plug-in, dialogs; and the lives arithmetic.
+    // Lives, settings, Facebook, connectivity, ads, the Android plug-in, dialogs; and the lives arithmetic.
     public class ServicesTests : GameTest
     {
         const string Lib = "android com.belnerio.dxpushnotification.DXNotification.";

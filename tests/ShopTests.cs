@@ -3,7 +3,7 @@ using Xunit;
 
 namespace WrathOfFighters.Tests
 {
-    // Job 7, the hero customization and the shop, and the rules of its debt and apply.
+    // The hero customization and the shop, and the rules of its debt and apply.
     public class ShopTests : GameTest
     {
         [Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace WrathOfFighters.Tests
 {
-    // Jobs 1 to 5: start, sign-in, the cloud save, the hero's gender, the main menu.
+    // Start, sign-in, the cloud save, the hero's gender, the main menu.
     public class StartAndMenuTests : GameTest
     {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace WrathOfFighters.Tests
 {
-    // Job 20: the developer's tools and context-menu commands.
+    // The developer's tools and context-menu commands.
     public class ToolsTests : GameTest
     {
         [Fact]
