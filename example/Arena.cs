@@ -259,12 +259,12 @@ namespace Example
         // The hero's look (the renderers the customization dresses), drawn on the given sorting layer.
         static FighterCustomization Dress(Transform parent, string layer)
         {
-            var fc = Boot.Dress(parent.gameObject);
+            var customization = Boot.Dress(parent.gameObject);
             foreach (var r in parent.GetComponentsInChildren<SpriteRenderer>(true))
             {
                 r.sortingLayerName = layer;
             }
-            return fc;
+            return customization;
         }
 
         static AbstractDamageDetector Detector(string name, Transform parent, float x, float y, float w, float h)

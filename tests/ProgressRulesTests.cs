@@ -31,7 +31,7 @@ namespace WrathOfFighters.Tests
             Assert.Equal(5, (int)p.Lives);
             Assert.Equal(1, (int)p.Level);
             Assert.Equal(0, (int)p.EXP);
-            Assert.Equal(1, p.Gender);
+            Assert.Equal(UserGender.Male, p.Gender);
             Assert.Equal(-1, p.LoseLifeTime);
             Assert.Equal(14, p.EquipedItems.Count);
             Assert.Equal("z5DHPA27", p.GetEquipedItemId(ItemTypes.Face));

@@ -109,8 +109,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
             var meta = (SavedGameMetadata)metadata;
             if (Refused(meta, status => callback(status, null)))
                 return;
-            TimeSpan played;
-            callback(SavedGameRequestStatus.Success, Load(meta.Filename, out played));
+            callback(SavedGameRequestStatus.Success, Load(meta.Filename, out _));
         }
 
         // A committed metadata is closed: the game opens the file again for its next write.
